@@ -1,6 +1,5 @@
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
 using System;
-using Siemens.Automation.Utilities;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
 
 namespace Siemens.Automation.OnlineAccess.S7SDDnet
@@ -269,7 +268,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 // Matching compares the driver type code with the S7BlockType value cut to 16
                 // bits.
-                if (blockType == S7BlockType.NoBlockSpecified || blockTypList[i] == (ushort)blockType)
+                if (blockType == S7BlockType.AllBlocks || blockTypList[i] == (ushort)blockType)
                 {
                     blockList[num2] = new IOamBlock[blkCounter[i]];
                     num = m_S7DwBlock.DirAllBlocks_dir2(continueSearch, blockTypList[i], blkCounter[i], ref blkInfoLanguage, ref blkInfoType, ref blkInfoNr, ref blkInfoBitmap, ref numberOfBlocks);
@@ -304,7 +303,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     num4 = 0;
                     // A specific type can match at most once, so the loop stops after the first
                     // matching row.
-                    if (blockType != S7BlockType.NoBlockSpecified)
+                    if (blockType != S7BlockType.AllBlocks)
                     {
                         break;
                     }

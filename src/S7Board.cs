@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.ExceptionServices;
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
-using Siemens.Automation.Utilities;
 
 namespace Siemens.Automation.OnlineAccess.S7SDDnet
 {

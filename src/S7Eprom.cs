@@ -4,7 +4,6 @@
  */
 
 using System;
-using Siemens.Automation.Utilities.Trace;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
 

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Security;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
-using Siemens.Automation.Utilities;
 
 namespace Siemens.Automation.OnlineAccess.S7SDDnet
 {
