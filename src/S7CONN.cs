@@ -961,7 +961,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
         /// <summary>
         /// This copies the subnet id into the internal address only when it is non-empty, for every
-        /// medium. Profibus here builds an MPI-type address.
+        /// medium.
         /// </summary>
         public int SetNodeAddress(S7DWAddress nodeAddr, IMediumAddress mediumAddress)
         {
@@ -991,7 +991,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 {
                     this.m_Trace.Trace("S7Conn::SetNodeAddress(): Profibus");
                     IOamProfibusAddress oamProfibusAddress = mediumAddress as IOamProfibusAddress;
-                    InternalMpiAddress intPbAddress = new InternalMpiAddress((byte) oamProfibusAddress.ProfibusAddress);
+                    InternalPbAddress intPbAddress = new InternalPbAddress((byte) oamProfibusAddress.ProfibusAddress);
                     if (((IMediumAddress) oamProfibusAddress).SubnetId != null)
                     {
                         if (((IMediumAddress) oamProfibusAddress).SubnetId.Length != 0)
@@ -1575,8 +1575,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         {
             get
             {
-                // This returns DptErrorCode2, the same value as DptErrorCode2 above.
-                return (short) this.m_S7DWConn.DptErrorCode2;
+                return (short) this.m_S7DWConn.DptSubnet;
             }
         }
 

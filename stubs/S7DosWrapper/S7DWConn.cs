@@ -63,7 +63,10 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 return 20755;
             }
             S7DWStation station = S7DWPlant.FindStation(NodeAddress.RemStationAddress);
-            if (station == null)
+            // A routed address also needs its first router, and a dataset gateway its station.
+            bool routeMissing = NodeAddress.FirstRouterAddress != null && S7DWPlant.FindStation(NodeAddress.FirstRouterAddress) == null;
+            bool gatewayMissing = DSGWNodeAddr != null && S7DWPlant.FindStation(DSGWNodeAddr.RemStationAddress) == null;
+            if (station == null || routeMissing || gatewayMissing)
             {
                 return ERROR_NO_STATION;
             }
