@@ -30,6 +30,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 retVal = this.m_S7DWConn.Open(hWnd, 0, 0, 0, (uint) openMode, resultBuffer, ref errorIndex);
             }
+            // A failed open gives the shared message loop back, as Close does.
+            if (retVal != 0 && this.m_MsgLoopActive)
+            {
+                S7MessageLoopManager.UnloadMessageHandler();
+                this.m_MsgLoopActive = false;
+            }
             this.SetLegitimation(retVal);
             return retVal;
         }

@@ -7,11 +7,23 @@ namespace S7SDDnet.Tests
 {
     public class MessageLoopTests
     {
+        /// <summary>
+        /// Ends a loop that earlier tests left loaded, so the next load takes these callbacks.
+        /// </summary>
+        internal static void InitializeFresh(AsynchronousCommandCallback asyncCallback, AsynchronousCommandCallback progressCallback)
+        {
+            while (S7MessageLoopManager.MessageHandler != null)
+            {
+                S7MessageLoopManager.UnloadMessageHandler();
+            }
+            S7MessageLoopManager.Initialize(asyncCallback, progressCallback);
+        }
+
         [Fact]
         public void PostedMessagesReachTheirCallbacks()
         {
             BlockingCollection<string> calls = new BlockingCollection<string>();
-            S7MessageLoopManager.Initialize((r, c) => calls.Add("async " + r + " " + c), (r, c) => calls.Add("progress " + r + " " + c));
+            InitializeFresh((r, c) => calls.Add("async " + r + " " + c), (r, c) => calls.Add("progress " + r + " " + c));
             try
             {
                 S7MessageLoopManager.LoadMessageHandler();
