@@ -258,13 +258,14 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 				// Do only if not busy
 				if (Job != null)
 				{
-					// Unlike OnTimer, JobCenter runs here even while busy, after the overrun is
-					// counted.
 					if (Job.Busy) 
 					{
 						Interlocked.Increment(ref m_OverrunCount);
 					}
-					Job.JobCenter(m_OverrunCount);
+					else
+					{
+						Job.JobCenter(m_OverrunCount);
+					}
 				}
 				else
 				{ 

@@ -1,0 +1,138 @@
+using System;
+using System.Threading;
+using Siemens.Automation.OnlineAccess.OnlineInterface;
+using Siemens.Automation.OnlineAccess.S7DosWrapper;
+using Siemens.Automation.OnlineAccess.S7SDDnet;
+using Xunit;
+
+namespace S7SDDnet.Tests
+{
+    public class VariableTests
+    {
+        private static S7Conn OpenStation()
+        {
+            S7DWPlant.Reset();
+            S7DWStation station = S7DWPlant.AddStation(new InternalMpiAddress(2));
+            station.Blocks.Put(new S7DWStoredBlock { Type = 10, Number = 1, Binary = Mc7.Build(Mc7.DB, 1, new byte[16]) });
+            S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(2));
+            Assert.Equal(0, conn.Open(1, 1, 0));
+            return conn;
+        }
+
+        /// <summary>
+        /// A 12-byte request item of byte count bytes at byte offset of area (db for area 0x84).
+        /// </summary>
+        private static byte[] Item(byte area, int db, int offset, int count)
+        {
+            int bit = offset * 8;
+            return new byte[] { 0x12, 0x0A, 0x10, 0x02, 0, (byte) count, (byte) (db >> 8), (byte) db, area, (byte) (bit >> 16), (byte) (bit >> 8), (byte) bit };
+        }
+
+        private static byte[] Concat(params byte[][] parts)
+        {
+            byte[] all = new byte[0];
+            foreach (byte[] p in parts)
+            {
+                int n = all.Length;
+                Array.Resize(ref all, n + p.Length);
+                p.CopyTo(all, n);
+            }
+            return all;
+        }
+
+        private static int WriteM0(S7Conn conn, byte value)
+        {
+            byte[] result = null;
+            return conn.Variables.WriteVariable(null, false, Concat(Item(0x83, 0, 0, 1), new byte[] { 0, 4, 0, 8, value, 0 }), ref result, 1);
+        }
+
+        [Fact]
+        public void WriteAndReadMAndDb()
+        {
+            S7Conn conn = OpenStation();
+            byte[] write = Concat(Item(0x83, 0, 10, 4), Item(0x84, 1, 2, 3),
+                new byte[] { 0, 4, 0, 32, 1, 2, 3, 4 }, new byte[] { 0, 4, 0, 24, 7, 8, 9, 0 });
+            byte[] result = null;
+            Assert.Equal(0, conn.Variables.WriteVariable(null, false, write, ref result, 2));
+            Assert.Equal(new byte[] { 0xFF, 0xFF }, result);
+
+            // the two written items, a missing DB and an address past the end of M
+            byte[] read = Concat(Item(0x83, 0, 10, 4), Item(0x84, 1, 2, 3), Item(0x84, 2, 0, 1), Item(0x83, 0, 255, 2));
+            Assert.Equal(0, conn.Variables.ReadVariable(null, false, read, ref result, 4));
+            Assert.Equal(new byte[] { 0xFF, 4, 0, 32, 1, 2, 3, 4, 0xFF, 4, 0, 24, 7, 8, 9, 0, 0x0A, 0, 0, 0, 0x05, 0, 0, 0 }, result);
+            conn.Dispose();
+        }
+
+        [Fact]
+        public void CyclicReadContract()
+        {
+            S7Conn conn = OpenStation();
+            Assert.Equal(0, WriteM0(conn, 0x5A));
+            DynamicModeManager dyn = new DynamicModeManager();
+            int id = 0;
+            byte[] result = null;
+            Assert.Equal(0, conn.Variables.CyclicReadCreate(dyn, ref id, new CyclicInfo(1, 1, 10), Item(0x83, 0, 0, 1), ref result, 0));
+            Assert.NotEqual(0, id);
+            Assert.Equal(new byte[] { 0xFF, 4, 0, 8, 0x5A, 0 }, result);
+            Assert.Equal(0, conn.Variables.CyclicReadStart(dyn, (ushort) id));
+            Assert.Equal(0, conn.Variables.CyclicReadStop(dyn, (ushort) id));
+            Assert.Equal(0, conn.Variables.CyclicReadDelete(dyn, (ushort) id));
+            Assert.NotEqual(0, conn.Variables.CyclicReadStart(dyn, (ushort) id));
+            Assert.NotEqual(0, conn.Variables.CyclicReadDelete(dyn, (ushort) (id + 7)));
+            conn.Dispose();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(10);
+            while (!condition() && DateTime.UtcNow < end)
+            {
+                Thread.Sleep(20);
+            }
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void TimerJobPollsItems()
+        {
+            S7Conn conn = OpenStation();
+            Assert.Equal(0, WriteM0(conn, 1));
+            OamJob job = new OamJob { State = (OamJobState) 13 };
+            OamJobItem item = new OamJobItem();
+            item.Reader = (out byte[] r) => { r = null; return conn.Variables.ReadVariable(null, false, Item(0x83, 0, 0, 1), ref r, 1); };
+            job.Items.Add(item);
+            int polls = 0, changes = 0, lastValue = -1;
+            item.ClientInfo.OnlinePoll.Handler = (msg, error, r, sender) => { lastValue = r[4]; Interlocked.Increment(ref polls); };
+            item.ClientInfo.OnlineChange.Handler = (msg, error, r, sender) => Interlocked.Increment(ref changes);
+
+            Assert.Equal((int) OamInternalErrorCode.InvalidParameterData, new S7TimerJob(conn, new S7Job(conn, job), 50).CreateTimer());
+            S7TimerJob timer = new S7TimerJob(conn, new S7Job(conn, job), 100);
+            Assert.Equal(0, timer.CreateTimer());
+            WaitFor(() => polls >= 3);
+            Assert.Equal(1, lastValue);
+            Assert.Equal(1, changes);
+            Assert.Equal(0, WriteM0(conn, 2));
+            WaitFor(() => changes == 2 && lastValue == 2);
+            timer.Dispose();
+
+            // an async start while the job is busy does not run the job again
+            OamJob busyJob = new OamJob { State = (OamJobState) 13 };
+            OamJobItem busyItem = new OamJobItem();
+            S7TimerJob busyTimer = new S7TimerJob(conn, new S7Job(conn, busyJob), 100);
+            int reads = 0;
+            busyItem.Reader = (out byte[] r) =>
+            {
+                r = null;
+                if (Interlocked.Increment(ref reads) == 1)
+                {
+                    busyTimer.OnAsyncJobStart(null);
+                }
+                return 0;
+            };
+            busyJob.Items.Add(busyItem);
+            busyTimer.OnAsyncJobStart(null);
+            Assert.Equal(1, reads);
+            conn.Dispose();
+        }
+    }
+}
