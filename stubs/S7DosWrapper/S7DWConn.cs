@@ -98,6 +98,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 m_Station = null;
                 Hs7dosPtr = IntPtr.Zero;
                 ConnectionHandle = 0;
+                m_GivenPassword = null;
             }
             deleteAllBlockRef = true;
             unregisterMessageHandler = !noMsgHandler;
@@ -200,7 +201,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                     data = new byte[40];
                     data[0] = (byte) (index >> 8);
                     data[1] = (byte) index;
-                    bool locked = station.Password != null && !IsLegitimated;
+                    bool locked = !PasswordAccepted(station);
                     data[4] = (byte) (locked ? 1 : 0);
                     data[5] = (byte) (locked ? 1 : 0);
                     break;
