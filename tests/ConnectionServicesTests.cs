@@ -23,9 +23,8 @@ namespace S7SDDnet.Tests
         [Fact]
         public void PasswordAndLegitimation()
         {
-            S7DWStation station;
             S7DWPlant.Reset();
-            station = S7DWPlant.AddStation(new InternalMpiAddress(2));
+            S7DWStation station = S7DWPlant.AddStation(new InternalMpiAddress(2));
             station.Password = "secret";
             S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(2));
             Assert.Equal(0, conn.Open(1, 1, 0));
