@@ -72,8 +72,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         */
         public int GetPlcTime( byte [] timeBuffer, ref uint readBytes)
         {
-            // This trace text reads SetPlcTime although the method reads the time.
-            m_Trace.Trace("S7Plc::SetPlcTime()");
+            m_Trace.Trace("S7Plc::GetPlcTime()");
 
             if(timeBuffer == null || timeBuffer.Length == 0)
                 return (int)Error.OA_EINVAL;
