@@ -1,7 +1,6 @@
 // Stand-in for the driver wrapper assembly: S7DWDebug, the test contracts of the connected
 // station. Works on the simulated plant (S7DWPlant) instead of real devices.
 using System;
-using System.Collections.Generic;
 
 namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 {
@@ -108,11 +107,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 if (station.TestContracts.ContainsKey(contract.Number))
                 {
                     contract.Number = FreeNumber(station);
-                    if (contract.Number == 0)
-                    {
-                        m_Results.NoLocalMemoryAvailable = true;
-                        return 16416;
-                    }
                 }
                 station.DeletedTestContracts.Remove(contractRequestId);
                 station.TestContracts[contract.Number] = contract;

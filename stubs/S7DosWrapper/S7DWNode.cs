@@ -120,13 +120,11 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 Results.InvalidParameters = true;
                 return 20754;
             }
-            byte held = 0;
-            int ret = Act(IntPtr.Zero, 0, 0, 0, s =>
+            int ret = Act(IntPtr.Zero, 0, 0, 0, s => s.HCpuStates[cpuId] = newState);
+            if (ret == 0)
             {
-                s.HCpuStates[cpuId] = newState;
-                held = s.HCpuStates[cpuId];
-            });
-            state = ret == 0 ? held : state;
+                state = newState;
+            }
             return ret;
         }
 

@@ -10,47 +10,22 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public const byte MEMMODE_RAM = 0;
         public const byte MEMMODE_EPROM = 1;
 
-        /// <summary>
-        /// The station's clock runs as DateTime.Now plus this offset.
-        /// </summary>
+        // Clock: DateTime.Now plus this offset; time-of-day state flags last set with the time.
         public TimeSpan ClockOffset { get; set; }
-
-        /// <summary>
-        /// Time-of-day state flags last set with the time.
-        /// </summary>
         public uint ClockState { get; set; }
 
-        /// <summary>
-        /// PMC: alarm groups each registered user is signed on for.
-        /// </summary>
+        // PMC: alarm groups per registered user; message ids switched off; ids acknowledged.
         public Dictionary<string, HashSet<byte>> PmcUsers { get; } = new Dictionary<string, HashSet<byte>>();
-
-        /// <summary>
-        /// PMC: message ids switched off and message ids acknowledged (all others are on and
-        /// not acknowledged).
-        /// </summary>
         public HashSet<uint> DisabledMessages { get; } = new HashSet<uint>();
         public HashSet<uint> AckedMessages { get; } = new HashSet<uint>();
 
-        /// <summary>
-        /// Test contracts by request number; those deleted by user id are kept for RecreateContract.
-        /// </summary>
+        // Test contracts by request number; those deleted by user id are kept for RecreateContract.
         public SortedDictionary<byte, S7DWTestContract> TestContracts { get; } = new SortedDictionary<byte, S7DWTestContract>();
         public Dictionary<byte, S7DWTestContract> DeletedTestContracts { get; } = new Dictionary<byte, S7DWTestContract>();
 
-        /// <summary>
-        /// Memory mode: MEMMODE_RAM or MEMMODE_EPROM.
-        /// </summary>
+        // Node: memory mode (MEMMODE_*), ShowLocation count, state byte of each H-CPU by CPU id.
         public byte MemoryMode { get; set; }
-
-        /// <summary>
-        /// How often ShowLocation was asked of this station.
-        /// </summary>
         public int ShowLocationCount { get; set; }
-
-        /// <summary>
-        /// Operating state byte of each CPU of an H station, by CPU id.
-        /// </summary>
         public Dictionary<short, byte> HCpuStates { get; } = new Dictionary<short, byte>();
 
         /// <summary>
