@@ -685,7 +685,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         /// <returns>Integer with return code</returns>
         public int WriteMemoryCardBytes(UInt32 targetAddress, UInt32 amount, byte[] epromBuffer, UInt32 flags)
         {
-            m_Trace.Trace("S7DWEprom::WriteMemoryCardBytes");
+            m_Trace.Trace("S7Eprom::WriteMemoryCardBytes");
             if (m_S7DwEprom.Hs7dosIntPtr == IntPtr.Zero)
             {
                 return S7DWDefines.ERROR_NO_OBJECT;
