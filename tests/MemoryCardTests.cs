@@ -68,6 +68,7 @@ namespace S7SDDnet.Tests
             byte[] back = null;
             Assert.Equal(S7DWDefines.RET_OK, eprom.ReadMemoryCardBytes(100, (uint) data.Length, ref back, 0));
             Assert.Equal(data, back);
+            Assert.Equal(S7DWDefines.ERROR_PARAMETER, eprom.ReadMemoryCardBytes(Size - 4, 8, ref back, 0));
             Assert.Equal(S7DWDefines.ERROR_PARAMETER, eprom.ReadImage(Size - 4, 8, ref back, 0));
             Assert.Equal(S7DWDefines.RET_OK, eprom.Boot());
             Assert.Equal(S7DWStation.STATE_RUN, card.Station.OperatingState);
