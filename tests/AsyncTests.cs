@@ -39,7 +39,7 @@ namespace S7SDDnet.Tests
         {
             S7DWPlant.Reset();
             S7DWPlant.AddStation(new InternalMpiAddress(7));
-            S7MessageLoopManager.Initialize(OnConfirm, null);
+            MessageLoopTests.InitializeFresh(OnConfirm, null);
             S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(7));
             try
             {
