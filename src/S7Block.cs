@@ -174,7 +174,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         }
 
         /// <summary>
-        /// When both flags are set, the block type result 20502 overrides the header size result
+        /// When both flags are set, the block type result 20503 overrides the header size result
         /// 20754.
         /// </summary>
         public static int ValidateHeader(byte[] headerBuffer)
@@ -187,7 +187,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             if (blocktypeInvalid)
             {
-                num = 20502;
+                num = 20503;
             }
             return num;
         }

@@ -27,6 +27,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int NrOfBlocks { get; set; }
         public IntPtr Hs7dosIntPtr { get; set; }
         public string Device { get; set; }
+        public S7DWBlockStore BlockStore { get; set; }
         public int Open(ushort dynMode, ushort openMode, byte[] resultBuffer, ref uint readBytes)
         {
             return default;
