@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
 using Siemens.Automation.OnlineAccess.S7SDDnet;
@@ -57,6 +58,28 @@ namespace S7SDDnet.Tests
             Assert.Equal(2, number);
             Assert.Equal(0, conn.Close(null));
             Assert.Equal(20480, conn.Block.GetAllBlocksForChecksum(ref sums, ref readBytes));
+        }
+
+        [Fact]
+        public void WriteByMessagePostsProgress()
+        {
+            int progress = 0;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            S7MessageLoopManager.Initialize((id, lParam) => { if (id == 77) done.Set(); }, (id, percent) => { if (id == 77) progress = percent; });
+            S7Conn conn = Open(out S7DWStation station);
+            try
+            {
+                DynamicModeManager mode = new DynamicModeManager(2, 77, 1, 0);
+                Assert.Equal(0, conn.Block.WriteBlock(mode, OamBlockType.DB, 3, Mc7.Build(Mc7.DB, 3, new byte[2]), OamBlockWriteFlags.None));
+                Assert.True(done.Wait(5000));
+                Assert.NotEqual(0, progress);
+                Assert.NotNull(station.Blocks.Get(Mc7.DB, 3));
+            }
+            finally
+            {
+                conn.Dispose();
+                S7MessageLoopManager.Uninitialize();
+            }
         }
 
         [Fact]
