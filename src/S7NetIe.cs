@@ -93,10 +93,8 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 for (int k = 0; k < oamIeScanInternal.Filter.Items.Count; k++)
                 {
                     IOamIeScanFilterItem oamIeScanFilterItem = oamIeScanInternal.Filter.Items[k];
-                    // Only slot 1 of typeOfFilter is ever written, and it is overwritten on each
-                    // pass, so after the loop it holds the type of the last item; slots 0 and 2
-                    // stay zero.
-                    typeOfFilter[1] = (byte)oamIeScanFilterItem.TypeOfFilter;
+                    // Each item's filter type goes to its own slot, like the bUse...[k] flags.
+                    typeOfFilter[k] = (byte)oamIeScanFilterItem.TypeOfFilter;
                     bUseTypeOfFilterItem[k] = false;
                     bUseNameOfFilterItem[k] = false;
                     bUseIdOfFilterItem[k] = false;

@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Net;
+using Siemens.Automation.OnlineAccess.OnlineInterface;
+using Siemens.Automation.OnlineAccess.S7DosWrapper;
+using Siemens.Automation.OnlineAccess.S7SDDnet;
+using Xunit;
+
+namespace S7SDDnet.Tests
+{
+    public class EthernetTests
+    {
+        private static readonly byte[] MacA = { 8, 0, 6, 1, 2, 1 };
+        private static readonly byte[] MacB = { 8, 0, 6, 1, 2, 2 };
+
+        private static S7NetIe ThreeNodes()
+        {
+            S7DWPlant.Reset();
+            S7DWPlant.AddEthernetNode(MacA, IPAddress.Parse("127.0.0.11"), IPAddress.Parse("255.255.255.0"), "plc-a", "cpu");
+            S7DWPlant.AddEthernetNode(MacB, IPAddress.Parse("127.0.0.12"), IPAddress.Parse("255.255.255.0"), "plc-b", "cpu");
+            S7DWPlant.AddEthernetNode(new byte[] { 8, 0, 6, 1, 2, 3 }, IPAddress.Parse("127.0.0.13"), IPAddress.Parse("255.255.255.0"), "plc-b", "io");
+            return new S7NetIe(null);
+        }
+
+        private static IeScan Scan(params IeScanFilterItem[] items)
+        {
+            return new IeScan { Filter = new IeScanFilter { Items = new List<IOamIeScanFilterItem>(items) } };
+        }
+
+        private static IeScanFilterItem Name(string name)
+        {
+            return new IeScanFilterItem { TypeOfFilter = OamTypeOfIeFilter.OamIeFilterOnStationName, NameOfStation = name };
+        }
+
+        [Fact]
+        public void LifeListFilters()
+        {
+            S7NetIe netIe = ThreeNodes();
+            byte[] buffer = null;
+            int count = 0;
+            Assert.Equal(0, netIe.LifeList(null, null, Scan(Name("plc-a")), ref buffer, ref count));
+            Assert.Equal(1, count);
+            EthernetDiscoverNode node = new EthernetDiscoverNode();
+            Assert.Equal(0, S7NetIe.FillIeNode(node, buffer));
+            Assert.Equal("plc-a", node.StationName);
+            Assert.Equal(IPAddress.Parse("127.0.0.11"), node.StationIpAddress);
+
+            // Two items of different types: both reach the wrapper, both filter.
+            IeScanFilterItem type = new IeScanFilterItem { TypeOfFilter = OamTypeOfIeFilter.OamIeFilterOnPnioType, TypeOfStation = "cpu" };
+            Assert.Equal(0, netIe.LifeList(null, null, Scan(Name("plc-b"), type), ref buffer, ref count));
+            Assert.Equal(1, count);
+            Assert.Equal(0, S7NetIe.FillIeNode(node, buffer));
+            Assert.Equal("plc-b", node.StationName);
+            Assert.Equal("cpu", node.StationType);
+
+            Assert.Equal(20754, netIe.LifeList(null, null, Scan(Name("a"), Name("b"), Name("c"), Name("d")), ref buffer, ref count));
+        }
+
+        [Fact]
+        public void IdentifyAndRename()
+        {
+            S7NetIe netIe = ThreeNodes();
+            byte[] identify = null;
+            EthernetDiscoverAddress address = new EthernetDiscoverAddress { RemoteStationAddress = new OamMacAddress() };
+            Assert.Equal(0, netIe.IdentifyName(null, "plc-a", null, ref identify, address));
+            Assert.Equal(MacA, address.RemoteStationAddress.MacAddress);
+
+            Assert.Equal(0, netIe.SetNameOfStation(null, "press-7", new OamMacAddress { MacAddress = MacB }, 0));
+            address = new EthernetDiscoverAddress { RemoteStationAddress = new OamMacAddress() };
+            Assert.Equal(0, netIe.IdentifyName(null, "press-7", null, ref identify, address));
+            Assert.Equal(MacB, address.RemoteStationAddress.MacAddress);
+        }
+
+        [Fact]
+        public void SetIpThenReadParams()
+        {
+            S7NetIe netIe = ThreeNodes();
+            IpStationParam param = new IpStationParam
+            {
+                MacAddress = MacB,
+                LocalIpParam = new LocalIpParam { IpActive = 1, InternetProtocolAddress = IPAddress.Parse("127.0.1.20"), LocalIpv4SubnetMask = IPAddress.Parse("255.255.0.0") },
+                DhcpParam = new DhcpAddress(),
+                DnsParam = new DnsAddress(),
+            };
+            Assert.Equal(0, netIe.SetIpParam(null, param, 0));
+            IpStationParam read = new IpStationParam { MacAddress = MacB, LocalIpParam = new LocalIpParam(), DhcpParam = new DhcpAddress(), DnsParam = new DnsAddress() };
+            Assert.Equal(0, netIe.GetIeParam(null, read, 0));
+            Assert.Equal(IPAddress.Parse("127.0.1.20"), read.LocalIpParam.InternetProtocolAddress);
+            Assert.Equal(IPAddress.Parse("255.255.0.0"), read.LocalIpParam.LocalIpv4SubnetMask);
+
+            // An unknown MAC is an invalid address.
+            OamMacAddress unknown = new OamMacAddress { MacAddress = new byte[] { 8, 0, 6, 9, 9, 9 } };
+            Assert.Equal(20755, netIe.PingIeNode(unknown));
+            read.MacAddress = unknown.MacAddress;
+            Assert.Equal(20755, netIe.GetIeParam(null, read, 0));
+        }
+
+        [Fact]
+        public void SearchFreeAddressSkipsUsed()
+        {
+            S7NetIe netIe = ThreeNodes();
+            OamInternetProtocolAddress free = new OamInternetProtocolAddress();
+            IPAddress mask = IPAddress.Parse("255.255.255.0");
+            Assert.Equal(0, netIe.SearchForFreeIpAddress(null, IPAddress.Parse("127.0.0.11"), IPAddress.Parse("127.0.0.30"), mask, free, 0));
+            Assert.Equal(IPAddress.Parse("127.0.0.14"), free.InternetProtocolAddress);
+        }
+    }
+}
