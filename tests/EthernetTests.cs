@@ -87,6 +87,14 @@ namespace S7SDDnet.Tests
             Assert.Equal(IPAddress.Parse("127.0.1.20"), read.LocalIpParam.InternetProtocolAddress);
             Assert.Equal(IPAddress.Parse("255.255.0.0"), read.LocalIpParam.LocalIpv4SubnetMask);
 
+            // Datasets are kept per node: MAC, slot u16, index u16, data.
+            byte[] request = { 8, 0, 6, 1, 2, 2, 0, 1, 0x80, 0x10 };
+            Assert.Equal(0, netIe.SetDataset(null, new byte[] { 8, 0, 6, 1, 2, 2, 0, 1, 0x80, 0x10, 0xCA, 0xFE }, 0));
+            byte[] data = null;
+            int readBytes = 0;
+            Assert.Equal(0, netIe.GetDataset(null, request, ref data, 0, ref readBytes));
+            Assert.Equal(new byte[] { 0xCA, 0xFE }, data);
+
             // An unknown MAC is an invalid address.
             OamMacAddress unknown = new OamMacAddress { MacAddress = new byte[] { 8, 0, 6, 9, 9, 9 } };
             Assert.Equal(20755, netIe.PingIeNode(unknown));
@@ -102,6 +110,13 @@ namespace S7SDDnet.Tests
             IPAddress mask = IPAddress.Parse("255.255.255.0");
             Assert.Equal(0, netIe.SearchForFreeIpAddress(null, IPAddress.Parse("127.0.0.11"), IPAddress.Parse("127.0.0.30"), mask, free, 0));
             Assert.Equal(IPAddress.Parse("127.0.0.14"), free.InternetProtocolAddress);
+
+            // The PG gets a free address of its own and then reaches that subnet.
+            Assert.Equal(0, netIe.SearchAndCreateIpAddressForPg(null, IPAddress.Parse("127.0.0.12"), mask, 0));
+            PgIpAddressItemContainer list = new PgIpAddressItemContainer();
+            Assert.Equal(0, netIe.GetPgIpAddressList(null, list));
+            Assert.Equal(IPAddress.Parse("127.0.0.14"), Assert.Single(list.Items).AutoAddress);
+            Assert.Equal(0, netIe.IsReachable(null, IPAddress.Parse("127.0.0.13"), null, 0));
         }
     }
 }

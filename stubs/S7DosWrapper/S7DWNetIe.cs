@@ -38,7 +38,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWNetIe::LifeList()");
             Results.Clear();
             int items = usePnioId ? safetyItems : 0;
-            if ((useFilterMac && (filterMac == null || filterMac.Length < 6)) || (items > 0 && (typeOfFilter == null || typeOfFilter.Length < items || useTypeOfFilterItem.Length < items || useNameOfFilterItem.Length < items || useIdOfFilterItem.Length < items || typeOfFilter.Take(items).Any(t => t > FILTER_ON_ID))))
+            if ((useFilterMac && filterMac.Length < 6) || typeOfFilter.Take(items).Any(t => t > FILTER_ON_ID))
             {
                 Results.InvalidParameters = true;
                 return 20754;
@@ -446,14 +446,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         {
             m_Trace.Trace("S7DWNetIe::GetAdapterInfo()");
             Results.Clear();
-            List<byte> info = new List<byte>();
-            List<S7DWPgIpAddress> list;
-            lock (S7DWPlant.Sync)
-            {
-                list = new List<S7DWPgIpAddress>(S7DWPlant.Data.PgIpAddresses);
-            }
-            info.Add((byte) (list.Count >> 8));
-            info.Add((byte) list.Count);
+            List<S7DWPgIpAddress> list = PgList();
+            List<byte> info = new List<byte> { (byte) (list.Count >> 8), (byte) list.Count };
             foreach (S7DWPgIpAddress p in list)
             {
                 info.AddRange(p.Auto.GetAddressBytes());
@@ -473,11 +467,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         {
             m_Trace.Trace("S7DWNetIe::GetPgIpAddressList()");
             Results.Clear();
-            List<S7DWPgIpAddress> list;
-            lock (S7DWPlant.Sync)
-            {
-                list = new List<S7DWPgIpAddress>(S7DWPlant.Data.PgIpAddresses);
-            }
+            List<S7DWPgIpAddress> list = PgList();
             count = list.Count;
             autoAddressList = list.Select(p => p.Auto).ToArray();
             networkAddressList = list.Select(p => p.Network).ToArray();
@@ -592,13 +582,21 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 
         private static byte[] Field(byte[] rec, ref int pos)
         {
-            if (pos + 2 > rec.Length || pos + 2 + ((rec[pos] << 8) | rec[pos + 1]) > rec.Length)
+            int length = pos + 2 > rec.Length ? rec.Length : (rec[pos] << 8) | rec[pos + 1];
+            if (pos + 2 + length > rec.Length)
             {
                 return null;
             }
-            int length = (rec[pos] << 8) | rec[pos + 1];
             pos += 2 + length;
             return rec.Skip(pos - length).Take(length).ToArray();
+        }
+
+        private static List<S7DWPgIpAddress> PgList()
+        {
+            lock (S7DWPlant.Sync)
+            {
+                return new List<S7DWPgIpAddress>(S7DWPlant.Data.PgIpAddresses);
+            }
         }
 
         private static bool Used(uint ip)
