@@ -2,7 +2,7 @@
 // IP/DHCP/DNS parameters, node datasets, network parameters, IP address management).
 // Works on the simulated plant's Ethernet nodes and the PG's own IP address list.
 //
-// Node record (all big-endian): length u16 (whole record), MAC 6, IP 4, target type, IE interfaces,
+// Node record (all big-endian): length u16 (whole record), MAC 6, IP 4, target type, IE interfaces (1),
 // flags (1 DHCP active, 2 DNS active), node info (1 IP active, 2 has a name), detailed type, then
 // station name, station type and detailed type data (the device id), each as length u16 + bytes.
 // A node buffer is records one after another. An identify buffer is a count u16, then per node a
