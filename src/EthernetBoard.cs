@@ -90,7 +90,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
       if (boardName == null || boardName.Length == 0)
       {
-        m_Trace.Trace("<< S7Board::GetNetworkCardInformation boardName not available. return OamWrongDeviceName");
+        m_Trace.Trace("<< EthernetBoard::GetNetworkCardInformation boardName not available. return OamWrongDeviceName");
         return 20500;
       }
       if (boardMap == null || boardMap.Length == 0)
