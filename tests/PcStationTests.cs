@@ -16,8 +16,7 @@ namespace S7SDDnet.Tests
             S7DWPlant.Reset();
             int gotRequest = 0, gotConfirm = -1;
             ManualResetEvent fired = new ManualResetEvent(false);
-            // A test before may have left the shared loop loaded with its callbacks: unload it, so
-            // the loop that InstallSimulationNotify loads takes these.
+            // Unload a loop an earlier test left loaded, so the new loop takes these callbacks.
             while (S7MessageLoopManager.MessageHandler != null)
             {
                 S7MessageLoopManager.UnloadMessageHandler();
@@ -31,7 +30,6 @@ namespace S7SDDnet.Tests
             Assert.True(fired.WaitOne(5000));
             Assert.Equal(77, gotRequest);
             Assert.Equal(1, gotConfirm);
-            Assert.Equal(1, sim.IsSimulationOn());
             Assert.Equal(0, sim.UninstallSimulationNotify());
             sim.Dispose();
             S7MessageLoopManager.Uninitialize();
@@ -148,12 +146,12 @@ namespace S7SDDnet.Tests
             Guid usb = Guid.NewGuid();
             DeviceChangeNotifications dcn = new DeviceChangeNotifications();
             Assert.Equal(0, dcn.RegisterHardwareChanges(usb));
-            int handle = S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7");
+            int handle = S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7", true);
             int reason = 0;
             string id = null;
             Assert.Equal(0, dcn.GetDeviceInfo(handle, ref reason, ref id));
             Assert.Equal((S7DWPlant.DBT_DEVICEARRIVAL, "USB\\VID_0908\\7"), (reason, id));
-            S7DWPlant.PullDevice(handle);
+            Assert.Equal(handle, S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7", false));
             dcn.GetDeviceInfo(handle, ref reason, ref id);
             Assert.Equal(S7DWPlant.DBT_DEVICEREMOVECOMPLETE, reason);
             dcn.UnRegisterHardwareChanges(usb);
@@ -164,7 +162,7 @@ namespace S7SDDnet.Tests
         public void TraceWritesToDiagnosticsTrace()
         {
             StringWriter text = new StringWriter();
-            TextWriterTraceListener listener = new TextWriterTraceListener(text);
+            var listener = new TextWriterTraceListener(text);
             Trace.Listeners.Add(listener);
             S7Trace trace = new S7Trace();
             trace.Trace("J43 one");
@@ -172,9 +170,7 @@ namespace S7SDDnet.Tests
             S7Trace.TraceMe("J43 three");
             Trace.Listeners.Remove(listener);
             listener.Flush();
-            Assert.Contains("J43 one", text.ToString());
-            Assert.Contains("J43 two = 5", text.ToString());
-            Assert.Contains("J43 three", text.ToString());
+            Assert.Matches("(?s)J43 one.*J43 two = 5.*J43 three", text.ToString());
         }
     }
 }

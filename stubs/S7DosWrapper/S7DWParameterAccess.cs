@@ -7,19 +7,19 @@ using System.Globalization;
 namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 {
     /// <summary>
-    /// Sections: "LogDevices\dev" (value NetType, defaults in "LogDevices\dev\Defaults"),
-    /// "LogNames\name", "Boards\board" (DeviceId, NetType, HardwareId, HardwareInstanceId, BoardMap,
-    /// State, list Info; configurations in "Boards\board\config" with Protocol, L4Protocol, Unit),
-    /// "Protocols\protocol" (lists "Baudrates\profile" and others), "Lldp\service", "Settings"
-    /// (UsbPrommer, L7Timeout).
+    /// Sections: "LogDevices\dev" (NetType; defaults in "LogDevices\dev\Defaults"), "LogNames\name",
+    /// "Boards\board" (DeviceId, NetType, HardwareId, HardwareInstanceId, BoardMap, State, list
+    /// Info; configurations "Boards\board\config" with Protocol, L4Protocol, Unit),
+    /// "Protocols\protocol" (lists such as "Baudrates\profile"), "Lldp\service", "Settings"
+    /// (UsbPrommer, L7Timeout). An unknown section gives OA_ENODEVICE, an unknown value 276, an
+    /// index past the end 61.
     /// </summary>
     public class S7DWParameterAccess
     {
-        private const string LOG_DEVICES = "LogDevices";
+        private const string DEVICES = "LogDevices\\";
         private const string BOARDS = "Boards";
-        private const string PROTOCOLS = "Protocols";
+        private const string PROTOCOLS = "Protocols\\";
         private const string BOARD_NEEDS_INIT = "4";
-        private const string BOARD_RUNNING = "2";
         private readonly S7DWTrace m_Trace = new S7DWTrace();
 
         public S7DWParameterAccess()
@@ -27,9 +27,9 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// Reads a value of a section; OA_ENODEVICE without the section, 276 without the value.
+        /// Reads value name of a section, or (index given) item index of the list it holds.
         /// </summary>
-        private static int GetValue(string path, string parameter, ref string resultValue)
+        private static int Read(string path, string name, int? index, ref string result)
         {
             lock (S7DWPlant.Sync)
             {
@@ -38,12 +38,12 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 {
                     return (int) Error.OA_ENODEVICE;
                 }
-                string value = section.Get(parameter);
+                string value = index == null ? section.Get(name) : section.Item(name, index.Value);
                 if (value == null)
                 {
-                    return S7DWPlant.ERROR_NOT_FOUND;
+                    return index == null ? S7DWPlant.ERROR_NOT_FOUND : S7DWPlant.ERROR_NO_DATA;
                 }
-                resultValue = value;
+                result = value;
                 return 0;
             }
         }
@@ -53,49 +53,23 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             lock (S7DWPlant.Sync)
             {
                 S7DWParamSection section = S7DWPlant.Section(path, false);
-                if (section == null)
+                int i = section == null ? -1 : section.IndexOf(parameter);
+                if (i >= 0)
                 {
-                    return (int) Error.OA_ENODEVICE;
+                    section.Values.RemoveAt(i);
                 }
-                int i = section.IndexOf(parameter);
-                if (i < 0)
-                {
-                    return S7DWPlant.ERROR_NOT_FOUND;
-                }
-                section.Values.RemoveAt(i);
-                return 0;
+                return section == null ? (int) Error.OA_ENODEVICE : i < 0 ? S7DWPlant.ERROR_NOT_FOUND : 0;
             }
         }
 
         /// <summary>
-        /// The name of the index-th section below path whose value filter (when given) is filterValue.
+        /// The index-th value of the section (at path, or the given one).
         /// </summary>
-        private static int EnumChild(string path, string filter, string filterValue, int index, ref string name)
+        private static int EnumValue(string path, S7DWParamSection section, int index, ref string resultParameter, ref string resultValue)
         {
             lock (S7DWPlant.Sync)
             {
-                List<S7DWParamSection> children = S7DWPlant.Children(path);
-                if (filter != null)
-                {
-                    children = children.FindAll(s => string.Equals(s.Get(filter), filterValue, StringComparison.OrdinalIgnoreCase));
-                }
-                if (index < 0 || index >= children.Count)
-                {
-                    return S7DWPlant.ERROR_NO_DATA;
-                }
-                name = S7DWPlant.NameOf(children[index]);
-                return 0;
-            }
-        }
-
-        /// <summary>
-        /// The index-th value of a section.
-        /// </summary>
-        private static int EnumValue(string path, int index, ref string resultParameter, ref string resultValue)
-        {
-            lock (S7DWPlant.Sync)
-            {
-                S7DWParamSection section = S7DWPlant.Section(path, false);
+                section = section ?? S7DWPlant.Section(path, false);
                 if (section == null)
                 {
                     return (int) Error.OA_ENODEVICE;
@@ -111,44 +85,43 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// The index-th item of the list held in a value of a section.
+        /// The index-th of the given sections; null past the end.
         /// </summary>
-        private static int EnumItem(string path, string name, int index, ref string resultValue)
+        private static S7DWParamSection At(List<S7DWParamSection> sections, int index)
+        {
+            return index >= 0 && index < sections.Count ? sections[index] : null;
+        }
+
+        private static int EnumChild(string path, int index, ref string name)
         {
             lock (S7DWPlant.Sync)
             {
-                S7DWParamSection section = S7DWPlant.Section(path, false);
-                if (section == null)
-                {
-                    return (int) Error.OA_ENODEVICE;
-                }
-                string item = section.Item(name, index);
-                if (item == null)
+                S7DWParamSection child = At(S7DWPlant.Children(path), index);
+                if (child == null)
                 {
                     return S7DWPlant.ERROR_NO_DATA;
                 }
-                resultValue = item;
+                name = S7DWPlant.NameOf(child);
                 return 0;
             }
         }
 
         /// <summary>
-        /// The board section of that name and device id; null when there is none. Callers hold Sync.
+        /// The board with that name and device id, or (name null) the first with that device id.
+        /// Callers hold Sync.
         /// </summary>
         private static S7DWParamSection FindBoard(string boardName, string deviceId)
         {
-            S7DWParamSection board = S7DWPlant.Section(BOARDS + "\\" + boardName, false);
-            return board != null && string.Equals(board.Get("DeviceId"), deviceId, StringComparison.OrdinalIgnoreCase) ? board : null;
+            return S7DWPlant.Children(BOARDS).Find(s => (boardName == null || string.Equals(S7DWPlant.NameOf(s), boardName, StringComparison.OrdinalIgnoreCase)) && string.Equals(s.Get("DeviceId"), deviceId, StringComparison.OrdinalIgnoreCase));
         }
 
         public int S7LogDeviceGetValue(string logDevice, string parameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceGetValue()");
-            int ret = GetValue(LOG_DEVICES + "\\" + logDevice, parameter, ref resultValue);
-            if (ret == S7DWPlant.ERROR_NOT_FOUND)
+            int ret = Read(DEVICES + logDevice, parameter, null, ref resultValue);
+            if (ret == S7DWPlant.ERROR_NOT_FOUND && Read(DEVICES + logDevice + "\\Defaults", parameter, null, ref resultValue) == 0)
             {
-                ret = GetValue(LOG_DEVICES + "\\" + logDevice + "\\Defaults", parameter, ref resultValue);
-                ret = ret == 0 ? 0 : S7DWPlant.ERROR_NOT_FOUND;
+                ret = 0;
             }
             return ret;
         }
@@ -158,7 +131,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceSetValue()");
             lock (S7DWPlant.Sync)
             {
-                S7DWParamSection section = S7DWPlant.Section(LOG_DEVICES + "\\" + logDevice, false);
+                S7DWParamSection section = S7DWPlant.Section(DEVICES + logDevice, false);
                 if (section == null)
                 {
                     return (int) Error.OA_ENODEVICE;
@@ -174,7 +147,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int S7LogDeviceDelValue(string logDevice, string parameter)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceDelValue()");
-            return DelValue(LOG_DEVICES + "\\" + logDevice, parameter);
+            return DelValue(DEVICES + logDevice, parameter);
         }
 
         /// <summary>
@@ -183,13 +156,22 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int S7LogDeviceGetEnum(string netType, int valueIndex, ref string resultLogDevice)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceGetEnum()");
-            return EnumChild(LOG_DEVICES, string.IsNullOrEmpty(netType) ? null : "NetType", netType, valueIndex, ref resultLogDevice);
+            lock (S7DWPlant.Sync)
+            {
+                S7DWParamSection device = At(S7DWPlant.Children("LogDevices").FindAll(s => string.IsNullOrEmpty(netType) || string.Equals(s.Get("NetType"), netType, StringComparison.OrdinalIgnoreCase)), valueIndex);
+                if (device == null)
+                {
+                    return S7DWPlant.ERROR_NO_DATA;
+                }
+                resultLogDevice = S7DWPlant.NameOf(device);
+                return 0;
+            }
         }
 
         public int S7LogDeviceGetEnumValue(string logDevice, int valueIndex, ref string resultParameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceGetEnumValue()");
-            return EnumValue(LOG_DEVICES + "\\" + logDevice, valueIndex, ref resultParameter, ref resultValue);
+            return EnumValue(DEVICES + logDevice, null, valueIndex, ref resultParameter, ref resultValue);
         }
 
         /// <summary>
@@ -200,33 +182,31 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceCreateTmp()");
             lock (S7DWPlant.Sync)
             {
-                S7DWParamSection source = S7DWPlant.Section(LOG_DEVICES + "\\" + logDevice, false);
+                S7DWParamSection source = S7DWPlant.Section(DEVICES + logDevice, false);
                 if (source == null)
                 {
                     return (int) Error.OA_ENODEVICE;
                 }
-                string name = logDevice + "_TMP" + S7DWPlant.Data.NextTemporary++;
-                S7DWParamSection copy = S7DWPlant.Section(LOG_DEVICES + "\\" + name, true);
+                tempLogDevice = logDevice + "_TMP" + S7DWPlant.Data.NextTemporary++;
+                S7DWParamSection copy = S7DWPlant.Section(DEVICES + tempLogDevice, true);
                 copy.Temporary = true;
                 copy.Values.AddRange(source.Values);
-                tempLogDevice = name;
                 return 0;
             }
         }
 
+        /// <summary>
+        /// Deletes a temporary log device; OA_EINVAL for one that is not temporary.
+        /// </summary>
         public int S7LogDeviceDelTmp(string tempLogDevice)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogDeviceDelTmp()");
             lock (S7DWPlant.Sync)
             {
-                S7DWParamSection section = S7DWPlant.Section(LOG_DEVICES + "\\" + tempLogDevice, false);
-                if (section == null)
+                S7DWParamSection section = S7DWPlant.Section(DEVICES + tempLogDevice, false);
+                if (section == null || !section.Temporary)
                 {
-                    return (int) Error.OA_ENODEVICE;
-                }
-                if (!section.Temporary)
-                {
-                    return (int) Error.OA_EINVAL;
+                    return section == null ? (int) Error.OA_ENODEVICE : (int) Error.OA_EINVAL;
                 }
                 S7DWPlant.Data.Parameters.Remove(section);
                 return 0;
@@ -236,13 +216,13 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int S7LogNameGetValue(string logName, string parameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogNameGetValue()");
-            return GetValue("LogNames\\" + logName, parameter, ref resultValue);
+            return Read("LogNames\\" + logName, parameter, null, ref resultValue);
         }
 
         public int S7LogNameGetEnum(int valueIndex, ref string resultLogName)
         {
             m_Trace.Trace("S7DWParameterAccess::S7LogNameGetEnum()");
-            return EnumChild("LogNames", null, null, valueIndex, ref resultLogName);
+            return EnumChild("LogNames", valueIndex, ref resultLogName);
         }
 
         public int EnumInstBoard(int valueIndex, ref string boardName, ref string deviceId, ref string netType, ref string hardwareId, ref string hardwareInstanceId, ref string boardMap, ref int state)
@@ -250,12 +230,11 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWParameterAccess::EnumInstBoard()");
             lock (S7DWPlant.Sync)
             {
-                List<S7DWParamSection> boards = S7DWPlant.Children(BOARDS);
-                if (valueIndex < 0 || valueIndex >= boards.Count)
+                S7DWParamSection board = At(S7DWPlant.Children(BOARDS), valueIndex);
+                if (board == null)
                 {
                     return S7DWPlant.ERROR_NO_DATA;
                 }
-                S7DWParamSection board = boards[valueIndex];
                 boardName = S7DWPlant.NameOf(board);
                 deviceId = board.Get("DeviceId");
                 netType = board.Get("NetType");
@@ -277,12 +256,11 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 {
                     return (int) Error.OA_ENODEVICE;
                 }
-                List<S7DWParamSection> configurations = S7DWPlant.Children(board.Path);
-                if (iValue < 0 || iValue >= configurations.Count)
+                S7DWParamSection config = At(S7DWPlant.Children(board.Path), iValue);
+                if (config == null)
                 {
                     return S7DWPlant.ERROR_NO_DATA;
                 }
-                S7DWParamSection config = configurations[iValue];
                 configuration = S7DWPlant.NameOf(config);
                 protocolType = config.Get("Protocol");
                 l4Protocol = config.Get("L4Protocol");
@@ -300,17 +278,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             lock (S7DWPlant.Sync)
             {
                 S7DWParamSection board = FindBoard(boardName, deviceId);
-                if (board == null)
-                {
-                    return (int) Error.OA_ENODEVICE;
-                }
-                string item = board.Item("Info", infoType);
-                if (item == null)
-                {
-                    return S7DWPlant.ERROR_NO_DATA;
-                }
-                value = item;
-                return 0;
+                return board == null ? (int) Error.OA_ENODEVICE : Read(board.Path, "Info", infoType, ref value);
             }
         }
 
@@ -322,12 +290,9 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWParameterAccess::ScanBoards()");
             lock (S7DWPlant.Sync)
             {
-                foreach (S7DWParamSection board in S7DWPlant.Children(BOARDS))
+                foreach (S7DWParamSection board in S7DWPlant.Children(BOARDS).FindAll(s => s.Get("State") == BOARD_NEEDS_INIT))
                 {
-                    if (board.Get("State") == BOARD_NEEDS_INIT)
-                    {
-                        board.Set("State", BOARD_RUNNING);
-                    }
+                    board.Set("State", "2");
                 }
                 return 0;
             }
@@ -336,7 +301,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int PgSpLldpGetValue(string serviceId, string parameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpLldpGetValue()");
-            return GetValue("Lldp\\" + serviceId, parameter, ref resultValue);
+            return Read("Lldp\\" + serviceId, parameter, null, ref resultValue);
         }
 
         public int PgSpLldpSetValue(string serviceId, string parameter, string value)
@@ -355,49 +320,37 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int PgSpBoardGetEnum(int valueIndex, ref string resultDeviceId)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpBoardGetEnum()");
-            lock (S7DWPlant.Sync)
-            {
-                List<S7DWParamSection> boards = S7DWPlant.Children(BOARDS);
-                if (valueIndex < 0 || valueIndex >= boards.Count)
-                {
-                    return S7DWPlant.ERROR_NO_DATA;
-                }
-                resultDeviceId = boards[valueIndex].Get("DeviceId");
-                return 0;
-            }
+            string name = null;
+            int ret = EnumChild(BOARDS, valueIndex, ref name);
+            return ret != 0 ? ret : Read(BOARDS + "\\" + name, "DeviceId", null, ref resultDeviceId);
         }
 
         public int PgSpBoardGetEnumValue(string deviceId, int valueIndex, ref string resultParameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpBoardGetEnumValue()");
-            S7DWParamSection board;
             lock (S7DWPlant.Sync)
             {
-                board = S7DWPlant.Children(BOARDS).Find(s => string.Equals(s.Get("DeviceId"), deviceId, StringComparison.OrdinalIgnoreCase));
+                S7DWParamSection board = FindBoard(null, deviceId);
+                return board == null ? (int) Error.OA_ENODEVICE : EnumValue(null, board, valueIndex, ref resultParameter, ref resultValue);
             }
-            if (board == null)
-            {
-                return (int) Error.OA_ENODEVICE;
-            }
-            return EnumValue(board.Path, valueIndex, ref resultParameter, ref resultValue);
         }
 
         public int PgSpBoardGetEnumValueCollection(string boardName, string parameterPath, int valueIndex, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpBoardGetEnumValueCollection()");
-            return EnumItem(BOARDS + "\\" + boardName, parameterPath, valueIndex, ref resultValue);
+            return Read(BOARDS + "\\" + boardName, parameterPath, valueIndex, ref resultValue);
         }
 
         public int PgSpProtocolGetEnum(int valueIndex, ref string resultProtocol)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpProtocolGetEnum()");
-            return EnumChild(PROTOCOLS, null, null, valueIndex, ref resultProtocol);
+            return EnumChild("Protocols", valueIndex, ref resultProtocol);
         }
 
         public int PgSpProtocolGetEnumValue(string protocolName, int valueIndex, ref string resultParameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpProtocolGetEnumValue()");
-            return EnumValue(PROTOCOLS + "\\" + protocolName, valueIndex, ref resultParameter, ref resultValue);
+            return EnumValue(PROTOCOLS + protocolName, null, valueIndex, ref resultParameter, ref resultValue);
         }
 
         /// <summary>
@@ -406,36 +359,36 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int PgSpProtocolGetEnumBaudrate(string protocol, string profile, int valueIndex, ref string resultBaudrate)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpProtocolGetEnumBaudrate()");
-            return EnumItem(PROTOCOLS + "\\" + protocol, "Baudrates\\" + profile, valueIndex, ref resultBaudrate);
+            return Read(PROTOCOLS + protocol, "Baudrates\\" + profile, valueIndex, ref resultBaudrate);
         }
 
         public int PgSpProtocolGetEnumValueCollection(string protocolName, string parameterPath, int valueIndex, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpProtocolGetEnumValueCollection()");
-            return EnumItem(PROTOCOLS + "\\" + protocolName, parameterPath, valueIndex, ref resultValue);
+            return Read(PROTOCOLS + protocolName, parameterPath, valueIndex, ref resultValue);
         }
 
         public int PgSpDefLogDeviceGetEnumValue(string logDevice, int valueIndex, ref string resultParameter, ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpDefLogDeviceGetEnumValue()");
-            return EnumValue(LOG_DEVICES + "\\" + logDevice + "\\Defaults", valueIndex, ref resultParameter, ref resultValue);
+            return EnumValue(DEVICES + logDevice + "\\Defaults", null, valueIndex, ref resultParameter, ref resultValue);
         }
 
         public int PgSpGetUsbPrommerRegString(ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpGetUsbPrommerRegString()");
-            return GetValue("Settings", "UsbPrommer", ref resultValue);
+            return Read("Settings", "UsbPrommer", null, ref resultValue);
         }
 
         public int PgSpGetDefaultL7Timeout(ref string resultValue)
         {
             m_Trace.Trace("S7DWParameterAccess::PgSpGetDefaultL7Timeout()");
-            return GetValue("Settings", "L7Timeout", ref resultValue);
+            return Read("Settings", "L7Timeout", null, ref resultValue);
         }
 
         /// <summary>
-        /// An OS culture name ("de-DE") gives the English name of its language ("German");
-        /// a name the framework's culture data does not know gives OA_EINVAL.
+        /// An OS culture name ("de-DE") gives the English name of its language ("German"); a name
+        /// the framework's culture data does not know gives OA_EINVAL.
         /// </summary>
         public int ConvertLanguageOsToSTEP7(string osLang, ref string step7Lang)
         {
@@ -491,8 +444,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             lock (S7DWPlant.Sync)
             {
                 S7DWPlant.Data.ServerUsers++;
-                return 0;
             }
+            return 0;
         }
 
         public void CloseServer()

@@ -56,7 +56,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
     /// </summary>
     internal class S7DWDeviceChange
     {
-        internal Guid InterfaceGuid;
         internal string HardwareInstanceId;
         internal int Reason;
     }
@@ -79,13 +78,9 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
 
         /// <summary>
-        /// Error of the parameter store: a parameter (or board, entry) that is not there.
+        /// Errors of the parameter store: a value that is not there; an index past the end.
         /// </summary>
         public const int ERROR_NOT_FOUND = 276;
-
-        /// <summary>
-        /// Error of the parameter store: an enumeration index past the end.
-        /// </summary>
         public const int ERROR_NO_DATA = 61;
 
         /// <summary>
@@ -102,46 +97,35 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// Plugs a device of an interface class into the PG/PC; returns its device handle.
+        /// Plugs a device of an interface class into the PG/PC, or pulls the plugged device with
+        /// that hardware instance id, and posts WM_DEVICECHANGE (reason, device handle) to the
+        /// windows registered for the class. Returns the device handle (0: none to pull).
         /// </summary>
-        public static int PlugDevice(Guid interfaceGuid, string hardwareInstanceId)
+        public static int PlugDevice(Guid interfaceGuid, string hardwareInstanceId, bool plugged)
         {
-            int handle;
-            lock (Sync)
-            {
-                handle = s_Data.NextHandle++;
-                s_Data.DeviceChanges[handle] = new S7DWDeviceChange { InterfaceGuid = interfaceGuid, HardwareInstanceId = hardwareInstanceId, Reason = DBT_DEVICEARRIVAL };
-            }
-            NotifyDeviceChange(handle);
-            return handle;
-        }
-
-        /// <summary>
-        /// Pulls a plugged device; its handle then reports the removal.
-        /// </summary>
-        public static void PullDevice(int handle)
-        {
-            lock (Sync)
-            {
-                s_Data.DeviceChanges[handle].Reason = DBT_DEVICEREMOVECOMPLETE;
-            }
-            NotifyDeviceChange(handle);
-        }
-
-        /// <summary>
-        /// Posts WM_DEVICECHANGE (reason, device handle) to every window registered for the
-        /// device's interface class.
-        /// </summary>
-        private static void NotifyDeviceChange(int handle)
-        {
+            int handle = 0;
             List<IntPtr> windows = new List<IntPtr>();
-            S7DWDeviceChange change;
             lock (Sync)
             {
-                change = s_Data.DeviceChanges[handle];
+                foreach (KeyValuePair<int, S7DWDeviceChange> device in s_Data.DeviceChanges)
+                {
+                    if (!plugged && device.Value.HardwareInstanceId == hardwareInstanceId)
+                    {
+                        handle = device.Key;
+                    }
+                }
+                if (plugged)
+                {
+                    handle = s_Data.NextHandle++;
+                }
+                else if (handle == 0)
+                {
+                    return 0;
+                }
+                s_Data.DeviceChanges[handle] = new S7DWDeviceChange { HardwareInstanceId = hardwareInstanceId, Reason = plugged ? DBT_DEVICEARRIVAL : DBT_DEVICEREMOVECOMPLETE };
                 foreach (KeyValuePair<Guid, IntPtr> window in s_Data.DeviceWindows)
                 {
-                    if (window.Key == change.InterfaceGuid)
+                    if (window.Key == interfaceGuid)
                     {
                         windows.Add(window.Value);
                     }
@@ -149,8 +133,9 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             }
             foreach (IntPtr hWnd in windows)
             {
-                Post(hWnd, WM_DEVICECHANGE, change.Reason, handle);
+                Post(hWnd, WM_DEVICECHANGE, plugged ? DBT_DEVICEARRIVAL : DBT_DEVICEREMOVECOMPLETE, handle);
             }
+            return handle;
         }
 
         /// <summary>
