@@ -65,7 +65,7 @@ namespace S7SDDnet.Tests
         {
             int progress = 0;
             ManualResetEventSlim done = new ManualResetEventSlim();
-            S7MessageLoopManager.Initialize((id, lParam) => { if (id == 77) done.Set(); }, (id, percent) => { if (id == 77) progress = percent; });
+            MessageLoopTests.InitializeFresh((id, lParam) => { if (id == 77) done.Set(); }, (id, percent) => { if (id == 77) progress = percent; });
             S7Conn conn = Open(out S7DWStation station);
             try
             {

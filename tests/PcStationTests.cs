@@ -16,12 +16,7 @@ namespace S7SDDnet.Tests
             S7DWPlant.Reset();
             int gotRequest = 0, gotConfirm = -1;
             ManualResetEvent fired = new ManualResetEvent(false);
-            // Unload a loop an earlier test left loaded, so the new loop takes these callbacks.
-            while (S7MessageLoopManager.MessageHandler != null)
-            {
-                S7MessageLoopManager.UnloadMessageHandler();
-            }
-            S7MessageLoopManager.Initialize((r, c) => { gotRequest = r; gotConfirm = c; fired.Set(); }, null);
+            MessageLoopTests.InitializeFresh((r, c) => { gotRequest = r; gotConfirm = c; fired.Set(); }, null);
             S7Simulation sim = new S7Simulation();
             Assert.Equal((int) Error.OA_ENODEVICE, sim.SimulationOn());
             Assert.Equal(0, sim.InstallSimulationNotify(new DynamicModeManager(77, 1)));

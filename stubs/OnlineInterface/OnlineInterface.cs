@@ -115,17 +115,17 @@ namespace Siemens.Automation.OnlineAccess.OnlineInterface
 
     public enum OamGenericErrorCode
     {
-        InvalidParameterData,
+        InvalidParameterData = 20754,
     }
 
     public enum OamInternalErrorCode
     {
-        InvalidParameterData,
-        MissingJob,
-        UsbDeviceNameEmpty,
-        NoMoreLocalMemoryResource,
-        UsbDeviceNotFound,
-        InvalidParameter,
+        InvalidParameterData = 20754,
+        MissingJob = 20757,
+        UsbDeviceNameEmpty = 20500,
+        NoMoreLocalMemoryResource = 16416,
+        UsbDeviceNotFound = 276,
+        InvalidParameter = 20758,
     }
 
     public interface IOamAddress
