@@ -686,7 +686,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         /// <returns></returns>
         public int WriteIeDataset(DynamicModeManager dynamicMode, IOamMacAddress macAddress, IOamIeDataset ieDataset, UInt32 ieFlags)
         {
-            m_Trace.Trace("S7NetIe::WriteIeDataset()");
+            m_Trace.Trace("S7Dataset::WriteIeDataset()");
             int Res = 0;
             IntPtr handle = S7MessageLoopManager.HWnd;
             bool resourceReadBack = true;

@@ -341,7 +341,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 				//if timer is already disposed do NOTHING
 			catch(System.ObjectDisposedException)
 			{
-				string traceStr3 = "S7TimerJob::Stop m_Timer is already Disposed()";
+				string traceStr3 = "S7TimerJob::Restart m_Timer is already Disposed()";
 				m_Trace.Trace(traceStr3);
 			}
 		}
