@@ -82,12 +82,14 @@ namespace S7SDDnet.Tests
         [Fact]
         public void UserProgramIsLoaded()
         {
-            // Checked through the plant: the block directory (S7Block) is another area's work.
             S7DWStation station;
             S7Conn conn = OpenTo(4, out station);
             BlockCollection program = new BlockCollection { Block(Mc7.FC, 1), Block(Mc7.DB, 2) };
             Assert.Equal(0, conn.LoadUserProgramm(null, program, 0));
-            Assert.Equal(new[] { "10:2", "12:1" }, station.Blocks.All.Select(b => b.Type + ":" + b.Number).ToArray());
+            BlockDirectory directory = new BlockDirectory();
+            IOamBlock[][] rows = null;
+            Assert.Equal(0, conn.Block.DirAllBlocks(directory, S7BlockType.AllBlocks, ref rows));
+            Assert.Equal(new[] { "DB:2", "FC:1" }, directory.Blocks.Select(b => b.Type + ":" + b.Number).ToArray());
             BlockCollection broken = new BlockCollection { Block(Mc7.FC, 3), new OamBlock { LoadableBinary = new byte[40] } };
             Assert.Equal(20754, conn.LoadUserProgramm(null, broken, 0));
             conn.Close(null);

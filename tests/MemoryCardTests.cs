@@ -113,12 +113,11 @@ namespace S7SDDnet.Tests
         [Fact]
         public void DiagnosticsCountBlocks()
         {
-            S7DWMemoryCard card = Insert();
-            // Put straight into the card's store: writing through eprom.Block needs S7DWBlock.
-            card.Blocks.Put(new S7DWStoredBlock { Type = Mc7.OB, Number = 1, Binary = Mc7.Build(Mc7.OB, 1, new byte[4]), Bitmap = 1 });
-            card.Blocks.Put(new S7DWStoredBlock { Type = Mc7.DB, Number = 5, Binary = Mc7.Build(Mc7.DB, 5, new byte[8]), Bitmap = 1 });
-            card.Blocks.Put(new S7DWStoredBlock { Type = Mc7.SDB, Number = 0, Binary = Mc7.Build(Mc7.SDB, 0, new byte[2]), Bitmap = 1 });
+            Insert();
             S7Eprom eprom = OpenCard();
+            Assert.Equal(0, eprom.Block.WriteBlock(null, OamBlockType.OB, 1, Mc7.Build(Mc7.OB, 1, new byte[4]), OamBlockWriteFlags.None));
+            Assert.Equal(0, eprom.Block.WriteBlock(null, OamBlockType.DB, 5, Mc7.Build(Mc7.DB, 5, new byte[8]), OamBlockWriteFlags.None));
+            Assert.Equal(0, eprom.Block.WriteBlock(null, OamBlockType.SDB, 0, Mc7.Build(Mc7.SDB, 0, new byte[2]), OamBlockWriteFlags.None));
             Assert.Equal(3, eprom.NrOfBlocks);
             MemoryCardDiagnostics diag = Diagnose(eprom);
             EpromBlockData blocks = (EpromBlockData) diag.BlockData;

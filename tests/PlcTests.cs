@@ -145,10 +145,10 @@ namespace S7SDDnet.Tests
             Assert.Equal(5, state);
             Assert.Equal(22, conn.Node.MemMode(null, (OamMemModeFlag) 7));
 
-            // the block directory is checked on the plant: the block stand-in is written elsewhere
-            station.Blocks.Put(new S7DWStoredBlock { Type = 12, Number = 1, Binary = Mc7.Build(12, 1, new byte[] { 0x70, 0x00 }) });
+            Assert.Equal(0, conn.Block.WriteBlock(null, OamBlockType.FC, 1, Mc7.Build(Mc7.FC, 1, new byte[] { 0x70, 0x00 }), OamBlockWriteFlags.None));
             Assert.Equal(0, conn.Node.ClearRemoteMC());
-            Assert.Empty(station.Blocks.All);
+            IOamBlock[][] rows = null;
+            Assert.Equal(276, conn.Block.DirAllBlocks(new BlockDirectory(), S7BlockType.AllBlocks, ref rows));
             conn.Dispose();
         }
     }
