@@ -123,8 +123,6 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         /// this handler, and therefore its window, exists.
         /// </summary>
         private S7CentralMessageHandler.WindowProcCallback m_WindowProc;
-        private string m_ClassName;
-        private IntPtr m_hWnd;
 
         #endregion Class Variables
 
@@ -134,8 +132,6 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         {
             S7DWTrace.TraceMe("Win32MessageHandler::Win32MessageHandler()");
             m_WindowProc = null;
-            m_ClassName = null;
-            m_hWnd = IntPtr.Zero;
         }
 
         #endregion Constructors
@@ -181,8 +177,6 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 return IntPtr.Zero;
             }
 
-            m_ClassName = vClassName;
-            m_hWnd = vhWnd;
             return vhWnd;
         }
 

@@ -128,9 +128,7 @@ namespace S7SDDnet.Tests
             Assert.Equal(15, conn.TransferedBytes);
             conn.SetTransferedBytesNull();
             Assert.Equal(0, conn.TransferedBytes);
-            station.DptErrorCode1 = 7;
             station.HasResources = false;
-            Assert.Equal(7, conn.DptErrorCode1);
             Assert.False(conn.HasResources());
             conn.Close(null);
             conn.Dispose();

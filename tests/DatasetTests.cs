@@ -20,7 +20,8 @@ namespace S7SDDnet.Tests
         [Fact]
         public void DpWriteThenRead()
         {
-            S7Dataset ds = new S7Dataset(OpenDpSlave(5));
+            using S7Conn conn = OpenDpSlave(5);
+            S7Dataset ds = conn.Dataset;
             Assert.Equal(0, ds.WriteDptDataset(null, 1, 2, new byte[] { 1, 2, 3 }, 0));
             byte[] buffer = new byte[8];
             long readBytes = 0;
@@ -38,7 +39,8 @@ namespace S7SDDnet.Tests
         [Fact]
         public void DpRefusedAndMissing()
         {
-            S7Dataset ds = new S7Dataset(OpenDpSlave(6));
+            using S7Conn conn = OpenDpSlave(6);
+            S7Dataset ds = conn.Dataset;
             long readBytes = 0;
             Assert.Equal((int)ErrorCode.WrongParameter, ds.ReadDptDataset(null, 256, 1, new byte[4], ref readBytes));
             Assert.Equal((int)ErrorCode.BufferTooSmall, ds.WriteDptDataset(null, 1, 1, new byte[241], 0));
@@ -48,7 +50,8 @@ namespace S7SDDnet.Tests
         [Fact]
         public void PnioWriteReadTooSmall()
         {
-            S7Dataset ds = new S7Dataset(OpenDpSlave(7));
+            using S7Conn conn = OpenDpSlave(7);
+            S7Dataset ds = conn.Dataset;
             byte[] record = { 1, 2, 3, 4, 5, 6, 7, 8 };
             Assert.Equal(0, ds.WritePnioDataset(null, 1, 0x8000, 0x10, record));
             byte[] buffer = new byte[8];

@@ -117,6 +117,7 @@ namespace S7SDDnet.Tests
             Assert.Equal(0, netIe.GetPgIpAddressList(null, list));
             Assert.Equal(IPAddress.Parse("127.0.0.14"), Assert.Single(list.Items).AutoAddress);
             Assert.Equal(0, netIe.IsReachable(null, IPAddress.Parse("127.0.0.13"), null, 0));
+            Assert.Equal(276, netIe.IsReachable(null, IPAddress.Parse("127.0.5.13"), null, 0));
         }
     }
 }

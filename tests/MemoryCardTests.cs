@@ -36,6 +36,7 @@ namespace S7SDDnet.Tests
         public void OpenPingPropertiesClose()
         {
             Insert();
+            Assert.Equal(0, S7Eprom.IsPgWithIntPrommer());
             S7DWPlant.InternalProgrammer = true;
             Assert.Equal(1, S7Eprom.IsPgWithIntPrommer());
             S7Eprom eprom = new S7Eprom("PG_SLOT", "CARD1");

@@ -93,6 +93,8 @@ namespace S7SDDnet.Tests
             Assert.Equal("5", value);
             Assert.Equal(0, pa.PgSpGetDefaultL7Timeout(ref value));
             Assert.Equal("30000", value);
+            Assert.Equal(0, pa.ConvertLanguageOsToStep7("de-DE", ref value));
+            Assert.Equal("German", value);
         }
 
         [Fact]

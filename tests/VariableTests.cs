@@ -12,10 +12,10 @@ namespace S7SDDnet.Tests
         private static S7Conn OpenStation()
         {
             S7DWPlant.Reset();
-            S7DWStation station = S7DWPlant.AddStation(new InternalMpiAddress(2));
-            station.Blocks.Put(new S7DWStoredBlock { Type = 10, Number = 1, Binary = Mc7.Build(Mc7.DB, 1, new byte[16]) });
+            S7DWPlant.AddStation(new InternalMpiAddress(2));
             S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(2));
             Assert.Equal(0, conn.Open(1, 1, 0));
+            Assert.Equal(0, conn.Block.WriteBlock(null, OamBlockType.DB, 1, Mc7.Build(Mc7.DB, 1, new byte[16]), OamBlockWriteFlags.None));
             return conn;
         }
 

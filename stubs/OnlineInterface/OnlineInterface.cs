@@ -249,7 +249,6 @@ namespace Siemens.Automation.OnlineAccess.OnlineInterface
     public interface IOamBlockCollection : System.Collections.ICollection
     {
         IOamBlock this[int index] { get; }
-        int Count { get; }
     }
 
     public interface IOamBlock

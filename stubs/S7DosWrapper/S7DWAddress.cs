@@ -49,21 +49,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         {
             SubnetId = subnetId;
         }
-
-        public override bool Equals(object obj)
-        {
-            return obj is InternalAddress other && other.Key == Key;
-        }
-
-        public override int GetHashCode()
-        {
-            return Key.GetHashCode();
-        }
-
-        public override string ToString()
-        {
-            return Key;
-        }
     }
 
     public class InternalMpiAddress : InternalAddress

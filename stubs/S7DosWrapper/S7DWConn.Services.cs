@@ -18,23 +18,13 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         private readonly Dictionary<IntPtr, Queue<S7DWPnioEndpoint>> m_Walks = new Dictionary<IntPtr, Queue<S7DWPnioEndpoint>>();
 
         /// <summary>
-        /// A user program being loaded: the announced length and block count, and the blocks so far.
+        /// A user program being loaded: the announced block count, and the blocks so far.
         /// </summary>
         private class S7DWUserProgram
         {
-            public long Length;
             public long Count;
             public readonly List<byte[]> Blocks = new List<byte[]>();
         }
-
-        /// <summary>
-        /// PNIO target set by SetAddress_Pnio.
-        /// </summary>
-        public int PnioApi { get; private set; }
-        public int PnioTargetType { get; private set; }
-        public int PnioDeviceId { get; private set; }
-        public int PnioManufactureId { get; private set; }
-        public int PnioLocalIndex { get; private set; }
 
         private int NoConnectionError()
         {
@@ -286,7 +276,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 return InvalidParameter();
             }
             programmHandle = NewHandle();
-            m_Programs[programmHandle] = new S7DWUserProgram { Length = programmLength, Count = blockNumber };
+            m_Programs[programmHandle] = new S7DWUserProgram { Count = blockNumber };
             return 0;
         }
 
@@ -385,7 +375,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                     }
                     else
                     {
-                        block.Bitmap = S7DWStoredBlock.BITMAP_ONLINE;
+                        block.Bitmap |= S7DWStoredBlock.BITMAP_ONLINE;
                     }
                 }
                 result = (byte) (requestBuffer.Length / 3);
@@ -551,11 +541,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public void SetAddress_Pnio(int pnioApi, int targetType, int deviceId, int manufactureId, int localIndex)
         {
             m_Trace.Trace("S7DWConn::SetAddress_Pnio()");
-            PnioApi = pnioApi;
-            PnioTargetType = targetType;
-            PnioDeviceId = deviceId;
-            PnioManufactureId = manufactureId;
-            PnioLocalIndex = localIndex;
         }
 
         /// <summary>

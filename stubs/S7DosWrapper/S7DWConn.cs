@@ -75,7 +75,10 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 m_Station = station;
                 ConnectionHandle = S7DWPlant.Data.NextHandle++;
                 Hs7dosPtr = (IntPtr) ConnectionHandle;
-                S7DWPlant.Data.OpenConnections.Add(this);
+                if (!S7DWPlant.Data.OpenConnections.Contains(this))
+                {
+                    S7DWPlant.Data.OpenConnections.Add(this);
+                }
             }
             if (dynMode == 2)
             {

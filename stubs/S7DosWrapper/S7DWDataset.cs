@@ -234,8 +234,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// Writes the dataset to the node, then reads it back; readBack is true when the node
-        /// holds what was written.
+        /// Writes the dataset to the node; readBack is true once the node holds it.
         /// </summary>
         private int IeWrite(byte[] macAddress, int slot, int index, byte[] data, out bool readBack, IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId)
         {
@@ -252,12 +251,11 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 return 20754;
             }
             Tuple<int, int> key = Tuple.Create(slot, index);
-            byte[] stored;
             lock (S7DWPlant.Sync)
             {
                 node.Datasets[key] = (byte[]) data.Clone();
-                readBack = node.Datasets.TryGetValue(key, out stored) && stored.SequenceEqual(data);
             }
+            readBack = true;
             CompleteIfAsync(hWnd, dynMode, requestId, confirmId, null);
             return 0;
         }
@@ -287,14 +285,14 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         {
             m_Trace.Trace("S7DWDataset::ReadIeDataset()");
             int ret = IeRead(macAddress, slot, index, ref resBuffer, ref readBytes, hWnd, dynMode, requestId, confirmId);
-            resourceReadBack = resourceReadBack && ret != 0 && !Results.ResultBufferTooSmall;
+            resourceReadBack = false;
             return ret;
         }
         public int ReadIeDataset(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, byte[] macAddress, bool useCd7, short slot, short index, uint ieFlags, ref byte[] resultBuffer, ref long readBytes, ref bool resourceReadBack)
         {
             m_Trace.Trace("S7DWDataset::ReadIeDataset()");
             int ret = IeRead(macAddress, slot, index, ref resultBuffer, ref readBytes, hWnd, dynMode, requestId, confirmId);
-            resourceReadBack = resourceReadBack && ret != 0 && !Results.ResultBufferTooSmall;
+            resourceReadBack = false;
             return ret;
         }
         public int ReadIeDataset(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, byte[] requestBuffer, uint ieFlags, ref byte[] resultBuffer, ref long readBytes)
@@ -309,7 +307,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWDataset::WriteIeDataset()");
             bool readBack;
             int ret = IeWrite(macAddress, slot, index, datasetBuffer, out readBack, hWnd, dynMode, requestId, confirmId);
-            resourceReadBack = resourceReadBack && !readBack;
+            resourceReadBack = !readBack;
             return ret;
         }
         public int WriteIeDataset(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, byte[] macAddress, bool useCd7, short slot, short index, byte[] datasetBuffer, uint ieFlags, ref bool resourceReadBack)
@@ -317,7 +315,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWDataset::WriteIeDataset()");
             bool readBack;
             int ret = IeWrite(macAddress, slot, index, datasetBuffer, out readBack, hWnd, dynMode, requestId, confirmId);
-            resourceReadBack = resourceReadBack && !readBack;
+            resourceReadBack = !readBack;
             return ret;
         }
         public int WriteIeDataset(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, byte[] requestBuffer, uint ieFlags)

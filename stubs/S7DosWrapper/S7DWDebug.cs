@@ -106,7 +106,13 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 }
                 if (station.TestContracts.ContainsKey(contract.Number))
                 {
-                    contract.Number = FreeNumber(station);
+                    byte number = FreeNumber(station);
+                    if (number == 0)
+                    {
+                        m_Results.NoLocalMemoryAvailable = true;
+                        return 16416;
+                    }
+                    contract.Number = number;
                 }
                 station.DeletedTestContracts.Remove(contractRequestId);
                 station.TestContracts[contract.Number] = contract;

@@ -281,6 +281,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             S7DWStation station = m_Card.Station;
             if (station == null)
             {
+                m_Results.ConnectionNotEstablished = true;
                 return S7DWDefines.ERROR_NO_CONNECT;
             }
             lock (S7DWPlant.Sync)
@@ -320,7 +321,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// Application id and the checksum over the whole card memory (flag 3; 0 with flag 2).
+        /// Application id and the checksum over the whole card memory, bytes and blocks (flag 3; 0
+        /// with flag 2).
         /// </summary>
         public int KBmemory(ref string applicationString, ref uint checksum, uint propertyFlag)
         {
@@ -330,7 +332,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             if (result == S7DWDefines.RET_OK)
             {
                 applicationString = m_Card.ApplicationId;
-                checksum = propertyFlag == 3 ? Sum(m_Card.Image, m_Card.Size) : 0;
+                checksum = propertyFlag == 3 ? Sum(m_Card.Image, m_Card.Size) + BlockChecksum(m_Card) : 0;
             }
             return result;
         }

@@ -106,6 +106,10 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int GetDirectPlc(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, ref byte[] resultBuffer)
         {
             m_Trace.Trace("S7DWNetPb::GetDirectPlc()");
+            if (string.IsNullOrEmpty(m_Device))
+            {
+                return 20500;
+            }
             byte[] list = LifeList();
             int address = Enumerable.Range(0, BUS_ADDRESSES).FirstOrDefault(a => a != S7DWPlant.Data.PbBus.OwnAddress && list[a] == STATION_ACTIVE, -1);
             if (address < 0)

@@ -109,7 +109,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             {
                 foreach (KeyValuePair<int, S7DWDeviceChange> device in s_Data.DeviceChanges)
                 {
-                    if (!plugged && device.Value.HardwareInstanceId == hardwareInstanceId)
+                    if (!plugged && device.Value.HardwareInstanceId == hardwareInstanceId && device.Value.Reason == DBT_DEVICEARRIVAL)
                     {
                         handle = device.Key;
                     }

@@ -16,7 +16,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         private static S7DWPlantData s_Data = new S7DWPlantData();
 
         /// <summary>
-        /// Lock taken by every call that reads or changes plant state.
+        /// Lock for plant state that the message-loop thread and the caller may share.
         /// </summary>
         public static readonly object Sync = new object();
 

@@ -25,17 +25,15 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 
         private readonly S7DWTrace m_Trace = new S7DWTrace();
         private readonly S7DWConn m_Conn;
-        private readonly S7DWResults m_Results;
+        private readonly S7DWResults m_Results = new S7DWResults();
 
         public S7DWVariable()
         {
-            m_Results = new S7DWResults();
         }
 
         public S7DWVariable(S7DWConn conn)
         {
             m_Conn = conn;
-            m_Results = conn != null ? conn.Results : new S7DWResults();
         }
 
         public int ReadVariable(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, bool useSegmentation, byte[] requestBuffer, out byte[] resultBuffer, byte numberOfVariables)
