@@ -27,6 +27,25 @@ namespace S7SDDnet.Tests
             Assert.Equal(0, pb.SlaveDiagnose(null, 7, diagnosis, ref readBytes));
             Assert.Equal(new byte[] { 0x80, 0x37 }, diagnosis[4..6]);
             Assert.Equal((int)Error.OA_EINVAL, pb.SetSlaveAddress(null, 7, 127, false, 0x8037, null));
+            // Wrapper's own refusals: wrong ident number, address taken, locked by noAddChange.
+            Assert.Equal((int)Error.OA_EINVAL, pb.SetSlaveAddress(null, 9, 8, false, 0x9999, null));
+            Assert.Equal(20755, pb.SetSlaveAddress(null, 9, 7, false, 0x1234, null));
+            Assert.Equal(0, pb.SetSlaveAddress(null, 9, 8, true, 0x1234, null));
+            Assert.Equal(0x5005, pb.SetSlaveAddress(null, 8, 10, false, 0x1234, null));
+
+            // Bus data: own address 0, station PB 3 active, slaves 7 and 8 passive, 1.5 Mbit/s.
+            S7DWPlant.AddStation(new InternalPbAddress(3));
+            byte[] plc = null;
+            Assert.Equal(0, pb.GetDirectPlc(null, ref plc));
+            Assert.Equal(3, plc[0]);
+            byte[] report = new byte[8], baud = new byte[4], bus = new byte[20];
+            Assert.Equal(0, pb.GetReport(null, report, ref readBytes));
+            Assert.Equal(new byte[] { 0, 126, 0x00, 0x16, 0xE3, 0x60, 2, 2 }, report);
+            Assert.Equal(0, pb.GetBaudrate(null, baud, ref readBytes));
+            Assert.Equal(report[2..6], baud);
+            Assert.Equal(0, pb.GetBusParams(null, bus, ref readBytes));
+            Assert.Equal(20, readBytes);
+            Assert.Equal(baud, bus[1..5]);
         }
 
         [Fact]

@@ -87,6 +87,17 @@ namespace S7SDDnet.Tests
             Assert.Equal(IPAddress.Parse("127.0.1.20"), read.LocalIpParam.InternetProtocolAddress);
             Assert.Equal(IPAddress.Parse("255.255.0.0"), read.LocalIpParam.LocalIpv4SubnetMask);
 
+            // DHCP and DNS parameters are kept beside the IP ones and read back with them.
+            param.DhcpParam = new DhcpAddress { IpActive = 1, InternetProtocolAddress = IPAddress.Parse("127.0.2.1"), LocalIpv4SubnetMask = IPAddress.Parse("255.255.255.0"), OptionCode1 = 61, OptionValues = new byte[] { 1, 2 } };
+            param.DnsParam = new DnsAddress { InternetProtocolAddress = IPAddress.Parse("127.0.3.1"), LocalIpv4SubnetMask = IPAddress.Parse("255.0.0.0"), Hostname = "ns-b" };
+            Assert.Equal(0, netIe.SetDhcpParam(null, param, 0));
+            Assert.Equal(0, netIe.SetDnsParam(null, param, 0));
+            Assert.Equal(0, netIe.GetIeParam(null, read, 0));
+            Assert.Equal((IPAddress.Parse("127.0.2.1"), (byte) 61), (read.DhcpParam.InternetProtocolAddress, read.DhcpParam.OptionCode1));
+            Assert.Equal(new byte[] { 1, 2 }, read.DhcpParam.OptionValues);
+            Assert.Equal((IPAddress.Parse("127.0.3.1"), "ns-b"), (read.DnsParam.InternetProtocolAddress, read.DnsParam.Hostname));
+            Assert.Equal(IPAddress.Parse("127.0.1.20"), read.LocalIpParam.InternetProtocolAddress);
+
             // Datasets are kept per node: MAC, slot u16, index u16, data.
             byte[] request = { 8, 0, 6, 1, 2, 2, 0, 1, 0x80, 0x10 };
             Assert.Equal(0, netIe.SetDataset(null, new byte[] { 8, 0, 6, 1, 2, 2, 0, 1, 0x80, 0x10, 0xCA, 0xFE }, 0));
@@ -118,6 +129,19 @@ namespace S7SDDnet.Tests
             Assert.Equal(IPAddress.Parse("127.0.0.14"), Assert.Single(list.Items).AutoAddress);
             Assert.Equal(0, netIe.IsReachable(null, IPAddress.Parse("127.0.0.13"), null, 0));
             Assert.Equal(276, netIe.IsReachable(null, IPAddress.Parse("127.0.5.13"), null, 0));
+
+            // A node's address is in use, the next one is free; a node's MAC found by its IP.
+            System.Func<string, int> check = ip => netIe.CheckIsIpAddressFree(null, new OamInternetProtocolAddress { InternetProtocolAddress = IPAddress.Parse(ip), LocalIpv4SubnetMask = mask }, 0);
+            Assert.Equal(S7DWNetIe.ERROR_ADDRESS_IN_USE, check("127.0.0.11"));
+            Assert.Equal(0, check("127.0.0.15"));
+            OamMacAddress mac = new OamMacAddress();
+            Assert.Equal(0, netIe.GetMacAddress(null, IPAddress.Parse("127.0.0.12"), mac, 0));
+            Assert.Equal(MacB, mac.MacAddress);
+
+            Assert.Equal(0, netIe.DeletePgIpAddress(null, 0, 0));
+            list = new PgIpAddressItemContainer();
+            Assert.Equal(0, netIe.GetPgIpAddressList(null, list));
+            Assert.Empty(list.Items);
         }
     }
 }

@@ -71,6 +71,14 @@ namespace S7SDDnet.Tests
             Assert.Equal(data, back);
             Assert.Equal(S7DWDefines.ERROR_PARAMETER, eprom.ReadMemoryCardBytes(Size - 4, 8, ref back, 0));
             Assert.Equal(S7DWDefines.ERROR_PARAMETER, eprom.ReadImage(Size - 4, 8, ref back, 0));
+            back = null;
+            Assert.Equal(S7DWDefines.RET_OK, eprom.WriteImage(200, 4, new byte[] { 9, 8, 7, 6 }, 0));
+            Assert.Equal(S7DWDefines.RET_OK, eprom.ReadImage(200, 4, ref back, 0));
+            Assert.Equal(new byte[] { 9, 8, 7, 6 }, back);
+            byte[] info = null;
+            Assert.Equal(S7DWDefines.RET_OK, eprom.SetDbInfoBlock(new byte[] { 0x44, 0x42, 1 }));
+            Assert.Equal(S7DWDefines.RET_OK, eprom.GetDbInfoBlock(ref info));
+            Assert.Equal(new byte[] { 0x44, 0x42, 1 }, info);
             Assert.Equal(S7DWDefines.RET_OK, eprom.Boot());
             Assert.Equal(S7DWStation.STATE_RUN, card.Station.OperatingState);
             Assert.NotNull(card.Station.Blocks.Get(Mc7.OB, 1));
@@ -109,6 +117,14 @@ namespace S7SDDnet.Tests
             Assert.Equal(sum, checksum);
             Assert.Equal(S7DWDefines.RET_OK, eprom.CheckEprom());
             Assert.Equal(S7DWDefines.ERROR_PARAMETER, eprom.CheckBit(ref app, ref checksum, ref border, 1));
+
+            // Card memory checksum (flag 3) over a card of blocks only: nonzero, moves with a new block.
+            uint memory = 0;
+            Assert.Equal(S7DWDefines.RET_OK, eprom.KBmemory(ref app, ref memory, 3));
+            Assert.NotEqual(0u, memory);
+            Assert.Equal(0, eprom.Block.WriteBlock(null, OamBlockType.DB, 2, Mc7.Build(Mc7.DB, 2, new byte[] { 5 }), OamBlockWriteFlags.None));
+            Assert.Equal(S7DWDefines.RET_OK, eprom.KBmemory(ref app, ref checksum, 3));
+            Assert.NotEqual(memory, checksum);
         }
 
         [Fact]

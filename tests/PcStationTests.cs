@@ -79,6 +79,21 @@ namespace S7SDDnet.Tests
                 i++;
             }
             Assert.Equal("CP5611/MPI1/0;Eth0/IE1/2;", names);
+
+            // Protocols to the end; the board's configurations below its section.
+            S7DWPlant.SetParameter("Protocols\\ISO", "Name", "ISO");
+            S7DWPlant.SetParameter("Protocols\\TCPIP", "Name", "TCP/IP");
+            S7DWPlant.SetParameter("Boards\\Eth0\\TCPIP.1", "Protocol", "TCPIP");
+            S7DWPlant.SetParameter("Boards\\Eth0\\TCPIP.1", "L4Protocol", "TCP");
+            names = "";
+            for (i = 0; pa.PgSpProtocolGetEnum(i, ref net) == 0; i++)
+            {
+                names += net + ";";
+            }
+            Assert.Equal(("ISO;TCPIP;", S7DWPlant.ERROR_NO_DATA), (names, pa.PgSpProtocolGetEnum(2, ref net)));
+            string config = null, protocol = null, l4 = null, unit = null;
+            Assert.Equal(0, pa.EnumConfiguration(0, "Eth0", "TCPIP.1", "IE1", "", ref config, ref protocol, ref l4, ref unit));
+            Assert.Equal(("TCPIP.1", "TCPIP", "TCP"), (config, protocol, l4));
         }
 
         [Fact]
@@ -134,6 +149,7 @@ namespace S7SDDnet.Tests
             Assert.Equal("08-00-06-01-02-03", eb.MacAddress);
             Assert.Equal(new[] { "127.0.0.5", "127.0.0.6" }, eb.IpAddresses);
             Assert.Equal(20754, eb.ReadNetworkCardInformation("Eth0", "", "PCI\\VEN_8086\\1"));
+            Assert.Equal(20754, eb.ReadNetworkCardInformation("Eth0", "TCPIP.2", "PCI\\VEN_8086\\1"));
         }
 
         [Fact]
