@@ -35,16 +35,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             return true;
         }
 
-        private S7DWStation Station()
-        {
-            S7DWStation station = m_Conn == null ? null : m_Conn.Station;
-            if (station == null)
-            {
-                Results.NoConnection = true;
-            }
-            return station;
-        }
-
         /// <summary>
         /// Copies data into the buffer (capacity bytes at most, -1 for the buffer's length; a
         /// null buffer is replaced when no capacity is given) and counts what was copied.
@@ -69,7 +59,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         private int Read(int kind, int slot, int subslot, int index, ref byte[] buffer, int capacity, ref long readBytes, IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId)
         {
             Results.Clear();
-            S7DWStation station = Station();
+            S7DWStation station = S7DWStation.Of(m_Conn, Results);
             if (station == null)
             {
                 return 20480;
@@ -89,7 +79,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         private int Write(int kind, int slot, int subslot, int index, byte[] data, IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId)
         {
             Results.Clear();
-            S7DWStation station = Station();
+            S7DWStation station = S7DWStation.Of(m_Conn, Results);
             if (station == null)
             {
                 return 20480;

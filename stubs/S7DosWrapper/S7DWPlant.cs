@@ -171,5 +171,18 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         /// </summary>
         public int DptErrorCode2 { get; set; }
         public int DptSubnet { get; set; }
+
+        /// <summary>
+        /// The station of an open connection; sets NoConnection when there is none.
+        /// </summary>
+        internal static S7DWStation Of(S7DWConn conn, S7DWResults results)
+        {
+            S7DWStation station = conn == null ? null : conn.Station;
+            if (station == null)
+            {
+                results.NoConnection = true;
+            }
+            return station;
+        }
     }
 }

@@ -59,19 +59,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             Array.Copy(data, resultBuffer, data.Length);
             return 0;
         }
-
-        /// <summary>
-        /// The station of an open connection; sets NoConnection when there is none.
-        /// </summary>
-        internal static S7DWStation Of(S7DWConn conn, S7DWResults results)
-        {
-            S7DWStation station = conn == null ? null : conn.Station;
-            if (station == null)
-            {
-                results.NoConnection = true;
-            }
-            return station;
-        }
     }
 
     /// <summary>

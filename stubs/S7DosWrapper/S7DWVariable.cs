@@ -41,8 +41,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWVariable::ReadVariable()");
             m_Results.Clear();
             resultBuffer = null;
-            S7DWStation station;
-            int ret = Station(out station);
+            S7DWStation station = S7DWStation.Of(m_Conn, m_Results);
+            int ret = station == null ? 20480 : 0;
             if (ret == 0)
             {
                 ret = ReadItems(station, requestBuffer, numberOfVariables, out resultBuffer);
@@ -55,8 +55,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWVariable::WriteVariable()");
             m_Results.Clear();
             resultBuffer = null;
-            S7DWStation station;
-            int ret = Station(out station);
+            S7DWStation station = S7DWStation.Of(m_Conn, m_Results);
+            int ret = station == null ? 20480 : 0;
             if (ret != 0)
             {
                 return ret;
@@ -92,8 +92,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Results.Clear();
             contractId = 0;
             resultBuffer = null;
-            S7DWStation station;
-            int ret = Station(out station);
+            S7DWStation station = S7DWStation.Of(m_Conn, m_Results);
+            int ret = station == null ? 20480 : 0;
             if (ret == 0)
             {
                 ret = ReadItems(station, requestBuffer, varNr, out resultBuffer);
@@ -132,8 +132,8 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         private int Contract(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, ushort contractId, int function)
         {
             m_Results.Clear();
-            S7DWStation station;
-            int ret = Station(out station);
+            S7DWStation station = S7DWStation.Of(m_Conn, m_Results);
+            int ret = station == null ? 20480 : 0;
             if (ret != 0)
             {
                 return ret;
@@ -233,17 +233,6 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 }
             }
             result = s.ToArray();
-            return 0;
-        }
-
-        private int Station(out S7DWStation station)
-        {
-            station = m_Conn == null ? null : m_Conn.Station;
-            if (station == null)
-            {
-                m_Results.NoConnection = true;
-                return 20480;
-            }
             return 0;
         }
 
