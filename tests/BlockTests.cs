@@ -9,19 +9,10 @@ namespace S7SDDnet.Tests
 {
     public class BlockTests
     {
-        private static S7Conn Open(out S7DWStation station)
-        {
-            S7DWPlant.Reset();
-            station = S7DWPlant.AddStation(new InternalMpiAddress(2));
-            S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(2));
-            Assert.Equal(0, conn.Open(1, 1, 0));
-            return conn;
-        }
-
         [Fact]
         public void WriteListRead()
         {
-            S7Conn conn = Open(out S7DWStation station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out S7DWStation station);
             S7Block block = conn.Block;
             IOamBlock[][] list = null;
             Assert.Equal(276, block.DirAllBlocks(new BlockDirectory(), S7BlockType.AllBlocks, ref list));
@@ -66,7 +57,7 @@ namespace S7SDDnet.Tests
             int progress = 0;
             ManualResetEventSlim done = new ManualResetEventSlim();
             MessageLoopTests.InitializeFresh((id, lParam) => { if (id == 77) done.Set(); }, (id, percent) => { if (id == 77) progress = percent; });
-            S7Conn conn = Open(out S7DWStation station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out S7DWStation station);
             try
             {
                 DynamicModeManager mode = new DynamicModeManager(2, 77, 1, 0);
@@ -105,7 +96,7 @@ namespace S7SDDnet.Tests
         [Fact]
         public void DeleteAndLinkIn()
         {
-            S7Conn conn = Open(out S7DWStation station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out S7DWStation station);
             S7Block block = conn.Block;
             Assert.Equal(0, block.WriteBlock(null, OamBlockType.DB, 1, Mc7.Build(Mc7.DB, 1, new byte[2]), OamBlockWriteFlags.None));
             Assert.Equal(0, block.WriteBlock(null, OamBlockType.OB, 1, Mc7.Build(Mc7.OB, 1, new byte[2]), OamBlockWriteFlags.None));

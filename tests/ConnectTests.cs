@@ -15,6 +15,15 @@ namespace S7SDDnet.Tests
             return new SPS7Address { ResourceId = 1, Rack = 0, Slot = 2, RemoteStationAddress = new OamMpiAddress { MpiAddress = mpi } };
         }
 
+        internal static S7Conn OpenMpiStation(int mpi, out S7DWStation station)
+        {
+            S7DWPlant.Reset();
+            station = S7DWPlant.AddStation(new InternalMpiAddress((byte) mpi));
+            S7Conn conn = new S7Conn("S7ONLINE", MpiStation(mpi));
+            Assert.Equal(0, conn.Open(1, 1, 0));
+            return conn;
+        }
+
         private static int OpenClose(IOamAddress address)
         {
             S7Conn conn = new S7Conn("S7ONLINE", address);

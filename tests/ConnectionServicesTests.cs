@@ -11,15 +11,6 @@ namespace S7SDDnet.Tests
 {
     public class ConnectionServicesTests
     {
-        private static S7Conn OpenTo(int mpi, out S7DWStation station)
-        {
-            S7DWPlant.Reset();
-            station = S7DWPlant.AddStation(new InternalMpiAddress((byte) mpi));
-            S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(mpi));
-            Assert.Equal(0, conn.Open(1, 1, 0));
-            return conn;
-        }
-
         [Fact]
         public void PasswordAndLegitimation()
         {
@@ -58,7 +49,7 @@ namespace S7SDDnet.Tests
         public void DomainRoundTrip()
         {
             S7DWStation station;
-            S7Conn conn = OpenTo(3, out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(3, out station);
             byte[] domain = { 1, 2, 3, 4, 5 };
             Assert.Equal(0, conn.DownloadDomain(null, "DOM1", domain, null, 0));
             byte[] back = new byte[16];
@@ -83,7 +74,7 @@ namespace S7SDDnet.Tests
         public void UserProgramIsLoaded()
         {
             S7DWStation station;
-            S7Conn conn = OpenTo(4, out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(4, out station);
             BlockCollection program = new BlockCollection { Block(Mc7.FC, 1), Block(Mc7.DB, 2) };
             Assert.Equal(0, conn.LoadUserProgramm(null, program, 0));
             BlockDirectory directory = new BlockDirectory();
@@ -100,7 +91,7 @@ namespace S7SDDnet.Tests
         public void PiServiceStopsAndStarts()
         {
             S7DWStation station;
-            S7Conn conn = OpenTo(5, out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(5, out station);
             byte[] result = new byte[4];
             Assert.Equal(0, conn.PiService(null, S7DWConn.PI_STOP, "P_PROGRAM", null, ref result));
             Assert.Equal(0, conn.StartStateWatch());
@@ -117,7 +108,7 @@ namespace S7SDDnet.Tests
         public void DbInfoBlockAndCounters()
         {
             S7DWStation station;
-            S7Conn conn = OpenTo(6, out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(6, out station);
             byte[] info = { 9, 8, 7 };
             Assert.Equal(0, conn.SetDbInfoBlock(info));
             byte[] back = null;

@@ -8,15 +8,6 @@ namespace S7SDDnet.Tests
 {
     public class PlcTests
     {
-        private static S7Conn OpenStation(out S7DWStation station)
-        {
-            S7DWPlant.Reset();
-            station = S7DWPlant.AddStation(new InternalMpiAddress(2));
-            S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(2));
-            Assert.Equal(0, conn.Open(1, 1, 0));
-            return conn;
-        }
-
         private static byte[] Ids(params uint[] ids)
         {
             byte[] b = new byte[4 * ids.Length];
@@ -31,7 +22,7 @@ namespace S7SDDnet.Tests
         public void ClockReadsBackTheTimeSet()
         {
             S7DWStation station;
-            S7Conn conn = OpenStation(out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out station);
             uint n = 0;
             byte[] read = new byte[8];
             // 2024-02-29 13:45:30.123, a Thursday (weekday 5)
@@ -60,7 +51,7 @@ namespace S7SDDnet.Tests
         public void PmcMessagesSwitchedThenAcknowledged()
         {
             S7DWStation station;
-            S7Conn conn = OpenStation(out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out station);
             byte[] result = null;
             Assert.Equal(0, conn.Pmc.PmcMsgOnOff(0, 1, new uint[] { 5 }, ref result));
             Assert.Equal(new byte[] { 0 }, result);
@@ -91,7 +82,7 @@ namespace S7SDDnet.Tests
         public void TestContractsCreatedListedReadDeleted()
         {
             S7DWStation station;
-            S7Conn conn = OpenStation(out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out station);
             byte number = 0;
             byte[] result = null;
             Assert.Equal(0, conn.Debug.CreateTestContract(null, 1, 7, ref number, new byte[] { 0xAA }, ref result));
@@ -127,7 +118,7 @@ namespace S7SDDnet.Tests
         public void NodeControlChangesTheStation()
         {
             S7DWStation station;
-            S7Conn conn = OpenStation(out station);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out station);
             Assert.Equal(0, conn.Node.Boot(0));
             Assert.Equal(68, new S7Conn("", ConnectTests.MpiStation(2)).Node.Boot(0));
 

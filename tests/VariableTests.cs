@@ -11,10 +11,7 @@ namespace S7SDDnet.Tests
     {
         private static S7Conn OpenStation()
         {
-            S7DWPlant.Reset();
-            S7DWPlant.AddStation(new InternalMpiAddress(2));
-            S7Conn conn = new S7Conn("S7ONLINE", ConnectTests.MpiStation(2));
-            Assert.Equal(0, conn.Open(1, 1, 0));
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out _);
             Assert.Equal(0, conn.Block.WriteBlock(null, OamBlockType.DB, 1, Mc7.Build(Mc7.DB, 1, new byte[16]), OamBlockWriteFlags.None));
             return conn;
         }

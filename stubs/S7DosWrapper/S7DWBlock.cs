@@ -434,22 +434,24 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 
         #region delete, link-in, compress
         /// <summary>
-        /// Sets the online bit of each listed block (all must exist, else nothing changes).
+        /// Collects the listed blocks that hold the given bitmap bit (any copy for 0); stops at
+        /// the first bad entry, so a multi call changes nothing unless all are there.
         /// </summary>
-        private int LinkIn(int count, int[] blockNrList, uint[] blockTypeList)
+        private int Listed(int count, int[] blockNrList, uint[] blockTypeList, int bit, out S7DWBlockStore store, out List<S7DWStoredBlock> blocks)
         {
             m_Results.Clear();
+            blocks = new List<S7DWStoredBlock>();
+            store = null;
             if (blockNrList == null || blockTypeList == null || count < 0 || count > blockNrList.Length || count > blockTypeList.Length)
             {
                 m_Results.InvalidParameters = true;
                 return 20754;
             }
-            S7DWBlockStore store = Store();
+            store = Store();
             if (store == null)
             {
                 return 20480;
             }
-            List<S7DWStoredBlock> blocks = new List<S7DWStoredBlock>();
             for (int i = 0; i < count; i++)
             {
                 int ret = CheckBlock(blockTypeList[i], blockNrList[i]);
@@ -458,11 +460,26 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                     return ret;
                 }
                 S7DWStoredBlock block = store.Get((int) blockTypeList[i], blockNrList[i]);
-                if (block == null)
+                if (block == null || (bit != 0 && (block.Bitmap & bit) == 0))
                 {
                     return NOT_FOUND;
                 }
                 blocks.Add(block);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Sets the online bit of each listed block (all must exist, else nothing changes).
+        /// </summary>
+        private int LinkIn(int count, int[] blockNrList, uint[] blockTypeList)
+        {
+            S7DWBlockStore store;
+            List<S7DWStoredBlock> blocks;
+            int ret = Listed(count, blockNrList, blockTypeList, 0, out store, out blocks);
+            if (ret != 0)
+            {
+                return ret;
             }
             lock (S7DWPlant.Sync)
             {
@@ -477,32 +494,13 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         /// </summary>
         private int Delete(int count, int[] blockNrList, uint[] blockTypeList, bool area)
         {
-            m_Results.Clear();
-            if (blockNrList == null || blockTypeList == null || count < 0 || count > blockNrList.Length || count > blockTypeList.Length)
-            {
-                m_Results.InvalidParameters = true;
-                return 20754;
-            }
-            S7DWBlockStore store = Store();
-            if (store == null)
-            {
-                return 20480;
-            }
             int bit = area ? S7DWStoredBlock.BITMAP_LOADED : S7DWStoredBlock.BITMAP_ONLINE;
-            List<S7DWStoredBlock> blocks = new List<S7DWStoredBlock>();
-            for (int i = 0; i < count; i++)
+            S7DWBlockStore store;
+            List<S7DWStoredBlock> blocks;
+            int ret = Listed(count, blockNrList, blockTypeList, bit, out store, out blocks);
+            if (ret != 0)
             {
-                int ret = CheckBlock(blockTypeList[i], blockNrList[i]);
-                if (ret != 0)
-                {
-                    return ret;
-                }
-                S7DWStoredBlock block = store.Get((int) blockTypeList[i], blockNrList[i]);
-                if (block == null || (block.Bitmap & bit) == 0)
-                {
-                    return NOT_FOUND;
-                }
-                blocks.Add(block);
+                return ret;
             }
             lock (S7DWPlant.Sync)
             {
