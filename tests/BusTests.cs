@@ -65,6 +65,9 @@ namespace S7SDDnet.Tests
             byte address = 0;
             Assert.Equal(0, usb.GetDeviceAddress(null, 0x908, 0x4, "SN-2", ref address));
             Assert.Equal(second.Address, address);
+            OamS7USBAddress found = new OamS7USBAddress { VendorId = 0x908, ProductId = 0x4, SerialNumber = "SN-2" };
+            Assert.Equal(0, usb.GetDeviceAddress(null, found));
+            Assert.Equal(0, usb.ShowLocation(found, 1));
 
             OamS7USBAddress usbAddress = new OamS7USBAddress();
             S7USBNode node = new S7USBNode { Address = new SPS7Address { RemoteStationAddress = usbAddress } };
@@ -72,6 +75,9 @@ namespace S7SDDnet.Tests
             Assert.Equal("Prommer", node.DeviceNameInt);
             Assert.Equal("SN-1", usbAddress.SerialNumber);
             Assert.Equal(new byte[] { 2, 0 }, node.DeviceReleaseInt);
+            Assert.Equal((int)OamInternalErrorCode.NoMoreLocalMemoryResource, usb.FillUsbNode(node, new byte[3]));
+            Assert.Equal("Prommer", node.DeviceNameInt);
+            Assert.Equal("SN-1", usbAddress.SerialNumber);
         }
 
         [Fact]

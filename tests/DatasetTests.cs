@@ -29,11 +29,11 @@ namespace S7SDDnet.Tests
             Assert.Equal(3, readBytes);
             Assert.Equal(new byte[] { 1, 2, 3 }, buffer[..3]);
 
-            Assert.Equal(0, ds.WriteDptDataset(null, new DptDataset { Slot = 1, Index = 3, Record = new byte[] { 9, 8 }, RecordInt = new byte[] { 9, 8 } }, 0));
-            DptDataset read = new DptDataset { Slot = 1, Index = 3, Record = new byte[4], RecordInt = new byte[4] };
+            Assert.Equal(0, ds.WriteDptDataset(null, new DptDataset { Slot = 1, Index = 3, Record = new byte[] { 9, 8 } }, 0));
+            DptDataset read = new DptDataset { Slot = 1, Index = 3, Record = new byte[4] };
             Assert.Equal(0, ds.ReadDptDataset(null, read));
             Assert.Equal(2, read.ReadBytesInt);
-            Assert.Equal(new byte[] { 9, 8 }, read.RecordInt[..2]);
+            Assert.Equal(new byte[] { 9, 8 }, read.Record[..2]);
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace Siemens.Automation.OnlineAccess.OnlineInterface
         public int ProductId { get; set; }
         public string SerialNumber { get; set; }
         public int DeviceAddress { get; set; }
-        public int DeviceAddressInt { get; set; }
+        public int DeviceAddressInt { get { return DeviceAddress; } set { DeviceAddress = value; } }
     }
 
     public class OamSinautWanAddress : IMediumAddress, IOamSinautWanAddress
@@ -166,7 +166,7 @@ namespace Siemens.Automation.OnlineAccess.OnlineInterface
         public byte[] Record { get; set; }
         public ushort Slot { get; set; }
         public ushort Index { get; set; }
-        public byte[] RecordInt { get; set; }
+        public byte[] RecordInt { get { return Record; } set { Record = value; } }
         public long ReadBytesInt { get; set; }
         public byte[] Dpv1ErrorCodes { get; set; }
     }
@@ -177,7 +177,7 @@ namespace Siemens.Automation.OnlineAccess.OnlineInterface
         public ushort Slot { get; set; }
         public ushort SubSlot { get; set; }
         public ushort Index { get; set; }
-        public byte[] RecordInt { get; set; }
+        public byte[] RecordInt { get { return Record; } set { Record = value; } }
         public long ReadBytesInt { get; set; }
     }
 
@@ -186,7 +186,7 @@ namespace Siemens.Automation.OnlineAccess.OnlineInterface
         public byte[] Record { get; set; }
         public short Slot { get; set; }
         public short Index { get; set; }
-        public byte[] RecordInt { get; set; }
+        public byte[] RecordInt { get { return Record; } set { Record = value; } }
         public long ReadBytesInt { get; set; }
     }
 

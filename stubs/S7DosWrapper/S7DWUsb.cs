@@ -144,7 +144,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             return ret;
         }
         /// <summary>
-        /// Decodes a usb buffer; sets InvalidParameters (and leaves the defaults) when it is
+        /// Decodes a usb buffer; sets NoLocalMemoryAvailable (and leaves the defaults) when it is
         /// malformed.
         /// </summary>
         public void FillUsbNode(out byte[] deviceRelease, out byte deviceProtocol, out string deviceName, out int vendorId, out int productId, out string serialNumber, byte[] usbBuffer)
@@ -154,7 +154,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             S7DWUsbDevice device = S7DWUsbDevice.Decode(usbBuffer);
             if (device == null)
             {
-                Results.InvalidParameters = true;
+                Results.NoLocalMemoryAvailable = true;
                 device = new S7DWUsbDevice();
             }
             deviceRelease = new byte[] { (byte) (device.Release >> 8), (byte) device.Release };
