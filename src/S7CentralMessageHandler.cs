@@ -26,6 +26,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         private const uint JOB_CALL = 0x0401;
         private const uint BLOCK_WM_PROGRESS = WM_USER + 10;
         private const uint SIMULATION_RECEIVE = WM_USER + 15;
+        private const uint WM_DEVICECHANGE = 0x0219;
 
         private static AsynchronousCommandCallback m_AsyncCallback;
         private static AsynchronousCommandCallback m_ProgressCallback;
@@ -117,6 +118,16 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     }
                     break;
                     
+                // wparam is the event (arrival 0x8000, removal 0x8004), lparam the device handle.
+                case WM_DEVICECHANGE:
+                    S7DWTrace.TraceMe("S7CentralMessageHandler::MyEventHandler() WM_DEVICECHANGE");
+                    if (m_AsyncCallback != null)
+                    {
+                        S7DWTrace.TraceMe("S7CentralMessageHandler::MyEventHandler() WM_DEVICECHANGE S7CentralMessageHandler.m_AsyncCallback != null");
+                        m_AsyncCallback((int)wparam, lparam.ToInt32());
+                    }
+                    break;
+
                 case WM_CLOSE:
                     S7DWTrace.TraceMe("S7CentralMessageHandler::MyEventHandler() WM_CLOSE");
                     {

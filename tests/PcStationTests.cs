@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -156,19 +157,31 @@ namespace S7SDDnet.Tests
         public void PluggedDeviceReportsItsInfo()
         {
             S7DWPlant.Reset();
+            BlockingCollection<(int, int)> calls = new BlockingCollection<(int, int)>();
+            MessageLoopTests.InitializeFresh((r, c) => calls.Add((r, c)), null);
             Guid usb = Guid.NewGuid();
             DeviceChangeNotifications dcn = new DeviceChangeNotifications();
-            Assert.Equal(0, dcn.RegisterHardwareChanges(usb));
-            int handle = S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7", true);
-            int reason = 0;
-            string id = null;
-            Assert.Equal(0, dcn.GetDeviceInfo(handle, ref reason, ref id));
-            Assert.Equal((S7DWPlant.DBT_DEVICEARRIVAL, "USB\\VID_0908\\7"), (reason, id));
-            Assert.Equal(handle, S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7", false));
-            dcn.GetDeviceInfo(handle, ref reason, ref id);
-            Assert.Equal(S7DWPlant.DBT_DEVICEREMOVECOMPLETE, reason);
-            dcn.UnRegisterHardwareChanges(usb);
-            dcn.Cleanup();
+            try
+            {
+                Assert.Equal(0, dcn.RegisterHardwareChanges(usb));
+                S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7", true);
+                (int reason, int handle) call;
+                Assert.True(calls.TryTake(out call, 5000));
+                Assert.Equal(S7DWPlant.DBT_DEVICEARRIVAL, call.reason);
+                int reason = 0;
+                string id = null;
+                Assert.Equal(0, dcn.GetDeviceInfo(call.handle, ref reason, ref id));
+                Assert.Equal((S7DWPlant.DBT_DEVICEARRIVAL, "USB\\VID_0908\\7"), (reason, id));
+                S7DWPlant.PlugDevice(usb, "USB\\VID_0908\\7", false);
+                Assert.True(calls.TryTake(out (int, int) pulled, 5000));
+                Assert.Equal((S7DWPlant.DBT_DEVICEREMOVECOMPLETE, call.handle), pulled);
+                dcn.UnRegisterHardwareChanges(usb);
+            }
+            finally
+            {
+                dcn.Cleanup();
+                S7MessageLoopManager.Uninitialize();
+            }
         }
 
         [Fact]
