@@ -31,16 +31,44 @@ namespace S7SDDnet.Tests
             return new IeScanFilterItem { TypeOfFilter = OamTypeOfIeFilter.OamIeFilterOnStationName, NameOfStation = name };
         }
 
+        /// <summary>
+        /// Node k of a scan result as a caller reads it: its MAC, then its decoded record.
+        /// </summary>
+        private static EthernetDiscoverNode Read(S7NetIe netIe, byte[] buffer, int k, out byte[] mac)
+        {
+            EthernetDiscoverAddress address = new EthernetDiscoverAddress { RemoteStationAddress = new OamMacAddress() };
+            byte[] nodeBuffer = null;
+            EthernetDiscoverNode node = new EthernetDiscoverNode();
+            Assert.Equal(0, netIe.FillIeAddress(address, buffer, ref nodeBuffer, k));
+            Assert.Equal(0, S7NetIe.FillIeNode(node, nodeBuffer));
+            mac = address.RemoteStationAddress.MacAddress;
+            return node;
+        }
+
         [Fact]
         public void LifeListFilters()
         {
             S7NetIe netIe = ThreeNodes();
-            byte[] buffer = null;
+            byte[] buffer = null, mac;
             int count = 0;
+            // Unfiltered: every node of the scan is read through FillIeAddress and FillIeNode.
+            Assert.Equal(0, netIe.LifeList(null, null, new IeScan(), ref buffer, ref count));
+            Assert.Equal(3, count);
+            string[] names = { "plc-a", "plc-b", "plc-b" };
+            for (int k = 0; k < count; k++)
+            {
+                Assert.Equal(names[k], Read(netIe, buffer, k, out mac).StationName);
+                Assert.Equal(new byte[] { 8, 0, 6, 1, 2, (byte) (k + 1) }, mac);
+            }
+            Assert.Equal(20754, netIe.FillIeAddress(new EthernetDiscoverAddress { RemoteStationAddress = new OamMacAddress() }, buffer, ref buffer, count));
+            // The raw form (request: a MAC filter) gives the same framing.
+            Assert.Equal(0, netIe.LifeList(null, MacB, ref buffer, 0, ref count));
+            Assert.Equal("plc-b", Read(netIe, buffer, 0, out mac).StationName);
+            Assert.Equal(MacB, mac);
+
             Assert.Equal(0, netIe.LifeList(null, null, Scan(Name("plc-a")), ref buffer, ref count));
             Assert.Equal(1, count);
-            EthernetDiscoverNode node = new EthernetDiscoverNode();
-            Assert.Equal(0, S7NetIe.FillIeNode(node, buffer));
+            EthernetDiscoverNode node = Read(netIe, buffer, 0, out mac);
             Assert.Equal("plc-a", node.StationName);
             Assert.Equal(IPAddress.Parse("127.0.0.11"), node.StationIpAddress);
 
@@ -48,7 +76,7 @@ namespace S7SDDnet.Tests
             IeScanFilterItem type = new IeScanFilterItem { TypeOfFilter = OamTypeOfIeFilter.OamIeFilterOnPnioType, TypeOfStation = "cpu" };
             Assert.Equal(0, netIe.LifeList(null, null, Scan(Name("plc-b"), type), ref buffer, ref count));
             Assert.Equal(1, count);
-            Assert.Equal(0, S7NetIe.FillIeNode(node, buffer));
+            node = Read(netIe, buffer, 0, out mac);
             Assert.Equal("plc-b", node.StationName);
             Assert.Equal("cpu", node.StationType);
 

@@ -5,7 +5,7 @@
 // Node record (all big-endian): length u16 (whole record), MAC 6, IP 4, target type, IE interfaces (1),
 // flags (1 DHCP active, 2 DNS active), node info (1 IP active, 2 has a name), detailed type, then
 // station name, station type and detailed type data (the device id), each as length u16 + bytes.
-// A node buffer is records one after another. An identify buffer is a count u16, then per node a
+// A node buffer is one record. Scan and identify results are a count u16, then per node a
 // UseCd7 byte and its record. A dataset request is MAC 6, slot u16, index u16, then the data.
 // The request of the raw LifeList is a MAC filter of 6 bytes (all 0xFF: no filter).
 using System;
@@ -83,7 +83,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// Takes node nodeNumber of an identify buffer: its MAC, its UseCd7 flag and its node record.
+        /// Takes node nodeNumber of a scan or identify buffer: its MAC, its UseCd7 flag and its node record.
         /// </summary>
         public int FillIeAddress(ref byte[] macAddress, ref bool useCd7, byte[] identifyBuffer, ref byte[] nodeBuffer, int nodeNumber, int mode)
         {
@@ -149,24 +149,13 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         {
             m_Trace.Trace("S7DWNetIe::IdentifyName()");
             Results.Clear();
-            List<byte> buffer = new List<byte> { 0, 0 };
-            int count = 0;
-            foreach (S7DWIeNode node in S7DWPlant.EthernetNodes)
-            {
-                if (node.StationName == stationName && (macOfStation == null || node.Mac.SequenceEqual(macOfStation)))
-                {
-                    buffer.Add((byte) (node.UseCd7 ? 1 : 0));
-                    buffer.AddRange(NodeRecord(node));
-                    count++;
-                }
-            }
+            int count;
+            byte[] buffer = Scan(n => n.StationName == stationName && (macOfStation == null || n.Mac.SequenceEqual(macOfStation)), out count);
             if (count == 0)
             {
                 return 276;
             }
-            buffer[0] = (byte) (count >> 8);
-            buffer[1] = (byte) count;
-            identifyBuffer = identifyBuffer2 = buffer.ToArray();
+            identifyBuffer = identifyBuffer2 = buffer;
             return Done(hWnd, dynMode, requestId, confirmId, identifyBuffer2);
         }
 
@@ -534,15 +523,22 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             return 0;
         }
 
+        /// <summary>
+        /// The nodes kept, framed as scan and identify results: count u16, then per node its UseCd7
+        /// byte and its record.
+        /// </summary>
         private static byte[] Scan(Func<S7DWIeNode, bool> keep, out int count)
         {
-            List<byte> buffer = new List<byte>();
+            List<byte> buffer = new List<byte> { 0, 0 };
             count = 0;
             foreach (S7DWIeNode node in S7DWPlant.EthernetNodes.Where(keep))
             {
+                buffer.Add((byte) (node.UseCd7 ? 1 : 0));
                 buffer.AddRange(NodeRecord(node));
                 count++;
             }
+            buffer[0] = (byte) (count >> 8);
+            buffer[1] = (byte) count;
             return buffer.ToArray();
         }
 
