@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Threading;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
@@ -77,6 +78,48 @@ namespace S7SDDnet.Tests
             Assert.NotEqual(0, conn.Variables.CyclicReadStart(dyn, (ushort) id));
             Assert.NotEqual(0, conn.Variables.CyclicReadDelete(dyn, (ushort) (id + 7)));
             conn.Dispose();
+        }
+
+        [Fact]
+        public void CyclicReadDeliversEachCycle()
+        {
+            BlockingCollection<int> confirms = new BlockingCollection<int>();
+            MessageLoopTests.InitializeFresh((r, c) => confirms.Add(r * 100 + c), null);
+            S7Conn conn = OpenStation();
+            try
+            {
+                Assert.Equal(0, WriteM0(conn, 1));
+                DynamicModeManager dyn = new DynamicModeManager { DynamicMode = 2, RequestId = 30, ConfirmId = 31 };
+                int id = 0, got = 0;
+                byte[] result = null;
+                Assert.Equal(0, conn.Variables.CyclicReadCreate(dyn, ref id, new CyclicInfo(1, 0, 1), Item(0x83, 0, 0, 1), ref result, 1));
+                Assert.Equal(0, WriteM0(conn, 2));
+                S7FunctionType type = S7FunctionType.Zero;
+                ushort plcId = 0;
+                uint count = 0;
+                // the create's own reading, perhaps a cycle before the write, then the new value
+                for (int i = 0; i < 3 && result[4] != 2; i++)
+                {
+                    Assert.True(confirms.TryTake(out got, 1000));
+                    Assert.Equal(3031, got);
+                    Assert.Equal(0, conn.GetAsyncResult(dyn, ref type, ref plcId, ref result, ref count));
+                }
+                Assert.Equal(new byte[] { 0xFF, 4, 0, 8, 2, 0 }, result);
+
+                // once the delete is confirmed (readings posted before it come first), none follow
+                Assert.Equal(0, conn.Variables.CyclicReadDelete(new DynamicModeManager { DynamicMode = 2, RequestId = 32, ConfirmId = 33 }, (ushort) id));
+                for (int i = 0; i < 5 && got != 3233; i++)
+                {
+                    Assert.True(confirms.TryTake(out got, 1000));
+                }
+                Assert.Equal(3233, got);
+                Assert.False(confirms.TryTake(out got, 300));
+            }
+            finally
+            {
+                conn.Dispose();
+                S7MessageLoopManager.Uninitialize();
+            }
         }
 
         private static void WaitFor(Func<bool> condition)

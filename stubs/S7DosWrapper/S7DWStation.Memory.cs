@@ -3,19 +3,22 @@
 // contracts.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 {
     /// <summary>
-    /// A cyclic read contract: the request items it reads and its timing.
+    /// A cyclic read contract: the request items it reads, its timer and where its readings go.
     /// </summary>
     public class S7DWCyclicRead
     {
         public byte[] Items { get; set; }
         public byte NumberOfItems { get; set; }
-        public byte TimeBase { get; set; }
-        public byte MultipleTime { get; set; }
         public bool Running { get; set; }
+        public Timer Timer { get; set; }
+        public IntPtr Window { get; set; }
+        public uint RequestId { get; set; }
+        public ushort ConfirmId { get; set; }
     }
 
     /// <summary>

@@ -1,9 +1,11 @@
 // Stand-in for the driver wrapper assembly: S7DWVariable.
 // Works on the simulated plant (S7DWPlant) instead of real devices: reads and writes the
-// memory areas of the connected station and keeps its cyclic read contracts.
+// memory areas of the connected station and keeps its cyclic read contracts, whose timers
+// read their items each cycle.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 
 namespace Siemens.Automation.OnlineAccess.S7DosWrapper
 {
@@ -104,7 +106,14 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             }
             byte[] items = new byte[varNr * ITEM_LENGTH];
             Array.Copy(requestBuffer, items, items.Length);
-            contractId = station.AddCyclicRead(new S7DWCyclicRead { Items = items, NumberOfItems = varNr, TimeBase = timeBase, MultipleTime = multipleTime, Running = (flags & 1) != 0 });
+            S7DWCyclicRead contract = new S7DWCyclicRead { Items = items, NumberOfItems = varNr, Running = (flags & 1) != 0, Window = hWnd, RequestId = requestId, ConfirmId = confirmId };
+            // period = time base unit (0 = 100 ms, 1 = 1 s, 2 and above = 10 s) * multiple
+            int period = new[] { 100, 1000, 10000 }[Math.Min((int) timeBase, 2)] * multipleTime;
+            lock (S7DWPlant.Sync)
+            {
+                contractId = station.AddCyclicRead(contract);
+                contract.Timer = new Timer(_ => Cycle(station, contract), null, period, period);
+            }
             return Done(0, hWnd, dynMode, requestId, confirmId, FUNCTION_CYCLIC_CREATE, resultBuffer);
         }
 
@@ -149,6 +158,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 if (function == FUNCTION_CYCLIC_DELETE)
                 {
                     station.CyclicReads.Remove(contractId);
+                    contract.Timer.Dispose();
                 }
                 else
                 {
@@ -156,6 +166,28 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 }
             }
             return Done(0, hWnd, dynMode, requestId, confirmId, function, new byte[0]);
+        }
+
+        /// <summary>
+        /// One cycle of a contract: while it is running, reads its items and delivers them as a
+        /// mode-2 result under the create call's ids. Stops the timer once the contract is gone
+        /// (deleted, or its station replaced by a plant reset).
+        /// </summary>
+        private void Cycle(S7DWStation station, S7DWCyclicRead contract)
+        {
+            lock (S7DWPlant.Sync)
+            {
+                if (S7DWPlant.FindStation(station.Address) != station || !station.CyclicReads.ContainsValue(contract))
+                {
+                    contract.Timer.Dispose();
+                    return;
+                }
+                byte[] result;
+                if (contract.Running && ReadItems(station, contract.Items, contract.NumberOfItems, out result) == 0)
+                {
+                    S7DWPlant.CompleteAsync(contract.Window, contract.RequestId, contract.ConfirmId, FUNCTION_CYCLIC_CREATE, result, (uint) result.Length);
+                }
+            }
         }
 
         private struct Item
