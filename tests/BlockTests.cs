@@ -74,6 +74,34 @@ namespace S7SDDnet.Tests
         }
 
         [Fact]
+        public void DeleteByMessageReachesCallback()
+        {
+            string got = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            MessageLoopTests.InitializeFresh((id, confirm) => { got = id + " " + confirm; done.Set(); }, null);
+            S7Conn conn = ConnectTests.OpenMpiStation(2, out S7DWStation station);
+            try
+            {
+                Assert.Equal(0, conn.Block.WriteBlock(null, OamBlockType.DB, 3, Mc7.Build(Mc7.DB, 3, new byte[2]), OamBlockWriteFlags.None));
+                DynamicModeManager mode = new DynamicModeManager(2, 78, 5, 0);
+                Assert.Equal(0, conn.Block.DeleteBlock(mode, OamBlockType.DB, 3, OamBlockLocation.Offline));
+                Assert.True(done.Wait(5000));
+                Assert.Equal("78 5", got);
+                S7FunctionType type = S7FunctionType.Open;
+                ushort plcId = 0;
+                byte[] buffer = null;
+                uint count = 1;
+                Assert.Equal(0, conn.GetAsyncResult(mode, ref type, ref plcId, ref buffer, ref count));
+                Assert.Equal(S7FunctionType.Zero, type);
+            }
+            finally
+            {
+                conn.Dispose();
+                S7MessageLoopManager.Uninitialize();
+            }
+        }
+
+        [Fact]
         public void HeaderHelpers()
         {
             byte[] fc5 = Mc7.Build(Mc7.FC, 5, new byte[10], "MOTOR", 3);

@@ -151,7 +151,9 @@ namespace S7SDDnet.Tests
             string file = Path.Combine(Path.GetTempPath(), "fw_" + Guid.NewGuid().ToString("N") + ".upd");
             File.WriteAllBytes(file, new byte[1000]);
             S7Eprom eprom = OpenCard();
-            Assert.Equal(S7DWDefines.RET_OK, eprom.BesyUpdate(null, file, "FWUpdate", OamPlcOsRepresentation.None, OamPlcOsStorageFormat.None));
+            Assert.Equal(S7DWDefines.RET_OK, eprom.BesyUpdate(null, file, "APP2", OamPlcOsRepresentation.None, OamPlcOsStorageFormat.None));
+            Assert.Equal("APP2", eprom.ApplicationId);
+            Assert.Equal(S7DWDefines.RET_OK, eprom.BesyUpdate(null, file, "FW_UPDAT", OamPlcOsRepresentation.None, OamPlcOsStorageFormat.None));
             File.Delete(file);
             MemoryCardDiagnostics diag = Diagnose(eprom);
             EpromPlcOsData plcOs = (EpromPlcOsData) diag.PlcOsData;

@@ -470,9 +470,10 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         }
 
         /// <summary>
-        /// Sets the online bit of each listed block (all must exist, else nothing changes).
+        /// Sets the online bit of each listed block (all must exist, else nothing changes); in
+        /// dynamic mode 2 completes by message.
         /// </summary>
-        private int LinkIn(int count, int[] blockNrList, uint[] blockTypeList)
+        private int LinkIn(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, int count, int[] blockNrList, uint[] blockTypeList)
         {
             S7DWBlockStore store;
             List<S7DWStoredBlock> blocks;
@@ -485,14 +486,16 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             {
                 blocks.ForEach(b => b.Bitmap |= S7DWStoredBlock.BITMAP_ONLINE);
             }
+            S7DWDataset.CompleteIfAsync(hWnd, dynMode, requestId, confirmId, null);
             return 0;
         }
 
         /// <summary>
         /// Clears the online (area false) or loaded (area true) bit of each listed block and
-        /// removes a block left with neither; all must have that copy, else nothing changes.
+        /// removes a block left with neither; all must have that copy, else nothing changes. In
+        /// dynamic mode 2 completes by message.
         /// </summary>
-        private int Delete(int count, int[] blockNrList, uint[] blockTypeList, bool area)
+        private int Delete(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, int count, int[] blockNrList, uint[] blockTypeList, bool area)
         {
             int bit = area ? S7DWStoredBlock.BITMAP_LOADED : S7DWStoredBlock.BITMAP_ONLINE;
             S7DWBlockStore store;
@@ -513,25 +516,26 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                     }
                 }
             }
+            S7DWDataset.CompleteIfAsync(hWnd, dynMode, requestId, confirmId, null);
             return 0;
         }
 
         public int LinkInOamBlock(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, int blockNumber, uint blockType)
         {
             m_Trace.Trace("S7DWBlock::LinkInOamBlock()");
-            return LinkIn(1, new[] { blockNumber }, new[] { blockType });
+            return LinkIn(hWnd, dynMode, requestId, confirmId, 1, new[] { blockNumber }, new[] { blockType });
         }
 
         public int DeleteOamBlock(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, int blockNumber, uint blockType, bool area)
         {
             m_Trace.Trace("S7DWBlock::DeleteOamBlock()");
-            return Delete(1, new[] { blockNumber }, new[] { blockType }, area);
+            return Delete(hWnd, dynMode, requestId, confirmId, 1, new[] { blockNumber }, new[] { blockType }, area);
         }
 
         public int DeleteBlock(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, uint blockType, int blockNumber, bool area)
         {
             m_Trace.Trace("S7DWBlock::DeleteBlock()");
-            return Delete(1, new[] { blockNumber }, new[] { blockType }, area);
+            return Delete(hWnd, dynMode, requestId, confirmId, 1, new[] { blockNumber }, new[] { blockType }, area);
         }
 
         /// <summary>
@@ -556,25 +560,25 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public int LinkInBlockMulti(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, int count, int[] blockNrList, uint[] blockTypeList)
         {
             m_Trace.Trace("S7DWBlock::LinkInBlockMulti()");
-            return LinkIn(count, blockNrList, blockTypeList);
+            return LinkIn(hWnd, dynMode, requestId, confirmId, count, blockNrList, blockTypeList);
         }
 
         public int DeleteBlockMulti(IntPtr hWnd, ushort dynMode, uint requestId, ushort confirmId, int count, int[] blockNrList, uint[] blockTypeList, bool area)
         {
             m_Trace.Trace("S7DWBlock::DeleteBlockMulti()");
-            return Delete(count, blockNrList, blockTypeList, area);
+            return Delete(hWnd, dynMode, requestId, confirmId, count, blockNrList, blockTypeList, area);
         }
 
         public int PiServiceLinkIn(int count, int[] blockNrList, uint[] blockTypeList)
         {
             m_Trace.Trace("S7DWBlock::PiServiceLinkIn()");
-            return LinkIn(count, blockNrList, blockTypeList);
+            return LinkIn(IntPtr.Zero, 0, 0, 0, count, blockNrList, blockTypeList);
         }
 
         public int PiServiceLinkIn(uint blockType, int blockNumber)
         {
             m_Trace.Trace("S7DWBlock::PiServiceLinkIn()");
-            return LinkIn(1, new[] { blockNumber }, new[] { blockType });
+            return LinkIn(IntPtr.Zero, 0, 0, 0, 1, new[] { blockNumber }, new[] { blockType });
         }
 
         /// <summary>
@@ -589,7 +593,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 m_Results.InvalidParameters = true;
                 return 20754;
             }
-            return LinkIn(1, new[] { blockNumber }, new[] { blockType });
+            return LinkIn(IntPtr.Zero, 0, 0, 0, 1, new[] { blockNumber }, new[] { blockType });
         }
         #endregion
     }

@@ -361,7 +361,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
                 Array.Copy(firmware, m_Card.Image, firmware.Length);
                 m_Card.FirmwareName = Path.GetFileName(besyFileName);
                 m_Card.FirmwareLength = firmware.Length;
-                m_Card.ApplicationId = ApplicationId = "FW_UPDAT";
+                m_Card.ApplicationId = ApplicationId = appKenn;
             }
             if (dynMode == 2)
             {
