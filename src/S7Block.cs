@@ -253,8 +253,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() s7blk_dir1 failed with {0}", num));
                 return num;
             }
-            // With no entries the caller's array is left as it was, so the empty check below
-            // depends on what was passed in.
+            // With no entries the caller's array is left as it was.
             if (numberOfEntries > 0)
             {
                 blockList = new IOamBlock[numberOfEntries][];
@@ -309,9 +308,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     }
                 }
             }
-            // Code 276 means nothing was found; with a specific type, unused rows stay null rather
-            // than being trimmed.
-            if (blockList == null || blockList.Length == 0)
+            // Code 276 means nothing was found, also when no row was filled; with a specific type,
+            // unused rows stay null rather than being trimmed.
+            if (blockList == null || blockList.Length == 0 || num2 == 0)
             {
                 m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() blocks of type {0} not found on the target", blockType));
                 return 276;

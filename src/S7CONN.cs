@@ -55,13 +55,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         public void Dispose()
         {
             // The flag is set inside the lock, before Close runs, so a second Dispose call does
-            // nothing. Close is skipped when no s7dos handle is open.
+            // nothing. Close is skipped when no s7dos handle is open or no wrapper was made.
             if (!this.m_Disposed)
             {
                 lock (this.m_S7DWConnLock)
                 {
                     this.m_Disposed = true;
-                    if (this.hs7dos != IntPtr.Zero)
+                    if ((this.m_S7DWConn != null) && (this.hs7dos != IntPtr.Zero))
                     {
                         this.Close(null);
                     }
@@ -426,10 +426,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 0;
             }
-            // Bytes 12 and 13 of the record, both zero, are the condition taken as legitimated.
-            // Any nonzero byte clears the flag, and this also applies when the read returned
-            // another error code.
-            if ((resultBuffer[12] == 0) && (resultBuffer[13] == 0))
+            // Bytes 12 and 13 of a read record, both zero, are the condition taken as legitimated.
+            // Any nonzero byte clears the flag, and so does another error code from the read.
+            if ((retVal == 0) && (resultBuffer[12] == 0) && (resultBuffer[13] == 0))
             {
                 this.m_S7DWConn.IsLegitimated = true;
                 return retVal;
@@ -643,17 +642,19 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                                     return 20755;
                                 }
                                 ipAddress = oamIpAddress.InternetProtocolAddress.GetAddressBytes();
-                                // The subnet mask is read in both branches, and the only
-                                // difference is whether the subnet id goes into the internal
-                                // address.
-                                if ((((IMediumAddress) oamIpAddress).SubnetId == null) || (((IMediumAddress) oamIpAddress).SubnetId.Length == 0))
+                                // A missing subnet mask leaves the mask empty. The only
+                                // difference between the branches is whether the subnet id goes
+                                // into the internal address.
+                                if (oamIpAddress.LocalIpv4SubnetMask != null)
                                 {
                                     ipMask = oamIpAddress.LocalIpv4SubnetMask.GetAddressBytes();
+                                }
+                                if ((((IMediumAddress) oamIpAddress).SubnetId == null) || (((IMediumAddress) oamIpAddress).SubnetId.Length == 0))
+                                {
                                     nodeAddr.RemStationAddress = new InternalIpAddress(ipAddress, ipMask);
                                 }
                                 else
                                 {
-                                    ipMask = oamIpAddress.LocalIpv4SubnetMask.GetAddressBytes();
                                     nodeAddr.RemStationAddress = new InternalIpAddress(ipAddress, ipMask, ((IMediumAddress) oamIpAddress).SubnetId);
                                 }
                                 break;
@@ -1261,8 +1262,8 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             if (retVal == 0)
             {
-                // The operating state is the low nibble of byte 11 of the record: a byte of 0x53
-                // gives 3, which maps to STATE_RUN. The raw nibble is stored before it is mapped,
+                // The operating state is the low nibble of byte 11 of the record: a byte of 0x48
+                // gives 8, which maps to STATE_RUN. The raw nibble is stored before it is mapped,
                 // so LastStateOrg keeps values such as 11 or 12 that fall through to
                 // STATE_UNKNOWN.
                 this.m_S7DWConn.LastStateOrg = (byte) (resultBuffer[11] & 15);
@@ -1272,22 +1273,22 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     case 2:
                     case 3:
                     case 4:
-                        this.LastState = OamRemoteCondition.STATE_RUN;
+                        this.LastState = OamRemoteCondition.STATE_STOP;
                         break;
 
                     case 5:
                     case 6:
                     case 7:
-                        this.LastState = OamRemoteCondition.STATE_STOP;
+                        this.LastState = OamRemoteCondition.STATE_RESTART;
                         break;
 
                     case 8:
                     case 9:
-                        this.LastState = OamRemoteCondition.STATE_HALT;
+                        this.LastState = OamRemoteCondition.STATE_RUN;
                         break;
 
                     case 10:
-                        this.LastState = OamRemoteCondition.STATE_RESTART;
+                        this.LastState = OamRemoteCondition.STATE_HALT;
                         break;
 
                     case 13:

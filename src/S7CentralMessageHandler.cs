@@ -286,9 +286,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         public static void LoadMessageHandler()
         {
             S7DWTrace.TraceMe("S7MessageLoopManager::LoadMessageHandler()");
-            // The 6-second wait result is not checked. After a timeout the code runs without the
-            // mutex, and ReleaseMutex then throws because this thread does not own it.
-            s_Mutex.WaitOne(6 * 1000, false); 
+            // Waits until an unload that holds the mutex (at most its 6-second join) is done, so
+            // the counter and the worker are never changed without it.
+            s_Mutex.WaitOne(); 
             Interlocked.Increment(ref s_LoadCounter);
 
             // A new worker is started on the first load, and also whenever the previous thread has
@@ -317,7 +317,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         public static int UnloadMessageHandler()
         {
             S7DWTrace.TraceMe("S7MessageLoopManager::UnloadMessageHandler()");
-            s_Mutex.WaitOne(6 * 1000, false); 
+            s_Mutex.WaitOne(); 
             Interlocked.Decrement(ref s_LoadCounter);
             // Clamps the counter at zero, so an unload with no matching load cannot leave it at -1
             // and block the next shutdown. Example: 0 decrements to -1, then is reset to 0.
@@ -339,6 +339,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
                 s_MessageHandler = null;
                 s_WorkerThread = null;
+                s_WindowsTrigger.Dispose();
                 s_WindowsTrigger = null;
                 s_Mutex.ReleaseMutex();
                 return 0;

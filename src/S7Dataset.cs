@@ -129,12 +129,8 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 Res = m_S7DWDataset.ReadDptDataset(handle, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ref resBuffer, oamDptDataset.Slot, oamDptDataset.Index, ref readBytes);
             }
             oamDptDataset.RecordInt = resBuffer;
-            // A zero byte count is not copied back. After a read that returns nothing,
-            // ReadBytesInt keeps its earlier value.
-            if (readBytes != 0)
-            {
-                oamDptDataset.ReadBytesInt = readBytes;
-            }
+            // The byte count is copied back also when it is zero, so no earlier read's count stays.
+            oamDptDataset.ReadBytesInt = readBytes;
             return Res;
         }
 

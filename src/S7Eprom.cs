@@ -570,14 +570,14 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             { 
                 return S7DWDefines.ERROR_PARAMETER; //FMEA_6_NoteS7WrapperDLL  
             }
-            // The native return value is discarded. Success is decided only by the
-            // InvalidParameters flag.
-            m_S7DwEprom.CheckBit(ref applicationBuffer, ref checksum, ref border, propertyFlag);
+            // The InvalidParameters flag gives ERROR_PARAMETER; otherwise the native return
+            // value is returned.
+            int result = m_S7DwEprom.CheckBit(ref applicationBuffer, ref checksum, ref border, propertyFlag);
             if (m_S7DwEprom.Results.InvalidParameters)
             {
                 return S7DWDefines.ERROR_PARAMETER; //FMEA_6_NoteS7WrapperDLL  
             }
-            return S7DWDefines.RET_OK;
+            return result;
         }
 
         public int CheckBit(ref string applicationString, ref uint checksum, ref uint border, uint propertyFlag)
@@ -591,12 +591,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return S7DWDefines.ERROR_PARAMETER; //FMEA_6_NoteS7WrapperDLL  
             }
-            m_S7DwEprom.CheckBit(ref applicationString, ref checksum, ref border, propertyFlag);
+            int result = m_S7DwEprom.CheckBit(ref applicationString, ref checksum, ref border, propertyFlag);
             if (m_S7DwEprom.Results.InvalidParameters)
             {
                 return S7DWDefines.ERROR_PARAMETER; //FMEA_6_NoteS7WrapperDLL 
             }
-            return S7DWDefines.RET_OK;
+            return result;
         }
 
         public int CheckBit(byte[] buffer, uint propertyFlag)

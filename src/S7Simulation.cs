@@ -49,6 +49,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
             m_Disposed = true;
 
+            // Releases the hook and the loop share here, since the finalizer is suppressed below.
+            if (MsgLoopActive)
+                UninstallSimulationNotify();
             m_S7DWSimulation.Dispose();
             GC.SuppressFinalize(this);
         }

@@ -267,15 +267,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 						Job.JobCenter(m_OverrunCount);
 					}
 				}
-				else
-				{ 
-					//By command RequestSynch, now all OnlineChanges are received, so fire event only one(!) time 
-					//with PostMsg, which can executed any time.
-					//If no Busy then ProcessMessages() got executed and OnlineChange was fired.
-					if (Job != null && !Job.Busy && Job.OamJob != null && Job.OamJob.Items != null) 
-					{
-						Job.OamJob.Items.OamPostQueueSynchronize();
-					}
+
+				//By command RequestSynch, now all OnlineChanges are received, so fire event only one(!) time 
+				//with PostMsg, which can executed any time.
+				//If no Busy then ProcessMessages() got executed and OnlineChange was fired.
+				if (Job != null && !Job.Busy && Job.OamJob != null && Job.OamJob.Items != null) 
+				{
+					Job.OamJob.Items.OamPostQueueSynchronize();
 				}
 			}
 		}
@@ -283,35 +281,43 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 		public void OnAsyncTimerEnd(IAsyncResult iar)
 		{
 			//Check if we already disposed or not to modify the bool flags and gui elements
+			object asyncTimerLock;
 			lock(m_TimerLock)
 			{
 				// Checking under m_TimerLock means no new wait starts after Dispose has cleared
-				// the lock object.
-				if(m_AsyncTimerLock == null)
+				// the lock object; the local copy stays valid when Dispose clears it later.
+				asyncTimerLock = m_AsyncTimerLock;
+				if(asyncTimerLock == null)
 				{
 					return;
 				}
 			}
 			//For a faster response to the poll we are using TryEnter and checking if a callback is already in progress
-			if(!System.Threading.Monitor.TryEnter(m_AsyncTimerLock,6000))
+			if(!System.Threading.Monitor.TryEnter(asyncTimerLock,6000))
 			{
 				return ;
 			}
-			if(!m_Disposed && (m_AsyncResultPollJob != iar) ) // check for missed async calls
+			try
 			{
-				AsyncCallback asCallback = iar.AsyncState as AsyncCallback;
-
-				if (asCallback != null)
+				if(!m_Disposed && (m_AsyncResultPollJob != iar) ) // check for missed async calls
 				{
-					// Cleared before EndInvoke, so a re-entrant completion does not see the old
-					// handle.
-					m_AsyncResultPollJob = null;
-					asCallback.EndInvoke(iar);
-				}
+					AsyncCallback asCallback = iar.AsyncState as AsyncCallback;
+
+					if (asCallback != null)
+					{
+						// Cleared before EndInvoke, so a re-entrant completion does not see the old
+						// handle.
+						m_AsyncResultPollJob = null;
+						asCallback.EndInvoke(iar);
+					}
  
+				}
 			}
-			// Released on the normal path only; an exception from EndInvoke leaves the lock held.
-			System.Threading.Monitor.Exit(m_AsyncTimerLock);
+			finally
+			{
+				// Released also when EndInvoke throws.
+				System.Threading.Monitor.Exit(asyncTimerLock);
+			}
 		}
 
 		/// <summary>

@@ -18,16 +18,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         }
 		
         /// <summary>
-        /// When localDevice is null both wrappers stay null, and each method that touches them
-        /// dereferences them.
+        /// Both wrappers are made also when localDevice is null; the wrapper then reports the
+        /// empty device name.
         /// </summary>
         public S7Usb(string localDevice)
         {
-            if (localDevice != null)
-            {
-                m_S7DWUsb = new S7DWUsb(localDevice);
-                m_NetPb = new S7NetPb(localDevice);
-            }
+            m_S7DWUsb = new S7DWUsb(localDevice);
+            m_NetPb = new S7NetPb(localDevice);
             m_Trace = new S7Trace();
         }
 
@@ -419,9 +416,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             IOamS7USBAddressInternal s7USBadr = usbAddress as IOamS7USBAddressInternal;
 
 			int deviceAddress;
-			// The wrapper's result flags are not consulted here; the method always returns 0 once
-			// its parameters pass.
+			// Checked before the address is assigned, as in FillUsbNode.
 			m_S7DWUsb.FillUsbAddress(out deviceAddress, usbBuffer);
+			if (m_S7DWUsb.Results.NoLocalMemoryAvailable)
+			{
+				return (int) OamInternalErrorCode.NoMoreLocalMemoryResource;
+			}
 			s7USBadr.DeviceAddressInt = deviceAddress;
 			return 0;
 		}

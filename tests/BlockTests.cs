@@ -32,6 +32,7 @@ namespace S7SDDnet.Tests
             IOamBlock dbEntry = Assert.Single(list[0]);
             Assert.Equal(1, dbEntry.Number);
             Assert.Equal(OamBlockLocation.Offline, dbEntry.Location);
+            Assert.Equal(276, block.DirAllBlocks(new BlockDirectory(), S7BlockType.Ob, ref list));
 
             byte[] read = null;
             Assert.Equal(0, block.ReadOamBlock(null, dbEntry, ref read, OamBlockReadFlags.None));

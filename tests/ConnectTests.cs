@@ -73,6 +73,7 @@ namespace S7SDDnet.Tests
             Assert.Equal(OamRemoteCondition.STATE_RUN, conn.LastState);
             Assert.Equal(0, conn.Close(null));
             conn.Dispose();
+            new S7Conn(null, MpiStation(2)).Dispose();
             Assert.NotEqual(0, OpenClose(MpiStation(3)));
         }
 
@@ -100,6 +101,7 @@ namespace S7SDDnet.Tests
                 new OamMacAddress { MacAddress = mac },
                 new OamS7USBAddress { VendorId = 0x908, ProductId = 4, SerialNumber = "SN1" },
                 new OamSinautWanAddress { WanAddress = 9 },
+                new OamInternetProtocolAddress { InternetProtocolAddress = ip },
             };
             foreach (IMediumAddress medium in media)
             {

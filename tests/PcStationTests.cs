@@ -28,6 +28,11 @@ namespace S7SDDnet.Tests
             Assert.Equal(1, gotConfirm);
             Assert.Equal(0, sim.UninstallSimulationNotify());
             sim.Dispose();
+            // Dispose releases the loop share that InstallSimulationNotify took
+            S7Simulation installed = new S7Simulation();
+            Assert.Equal(0, installed.InstallSimulationNotify(new DynamicModeManager(78, 1)));
+            installed.Dispose();
+            Assert.False(installed.MsgLoopActive);
             S7MessageLoopManager.Uninitialize();
         }
 

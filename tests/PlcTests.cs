@@ -131,9 +131,9 @@ namespace S7SDDnet.Tests
 
             byte state = 0;
             Assert.Equal(0, conn.Node.StartHNode(0, ref state));
-            Assert.Equal(3, state);
+            Assert.Equal(S7DWStation.STATE_RUN, state);
             Assert.Equal(0, conn.Node.StopHNode(1, ref state));
-            Assert.Equal(5, state);
+            Assert.Equal(S7DWStation.STATE_STOP, state);
             Assert.Equal(22, conn.Node.MemMode(null, (OamMemModeFlag) 7));
 
             Assert.Equal(0, conn.Block.WriteBlock(null, OamBlockType.FC, 1, Mc7.Build(Mc7.FC, 1, new byte[] { 0x70, 0x00 }), OamBlockWriteFlags.None));

@@ -143,10 +143,10 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
     /// </summary>
     public partial class S7DWStation
     {
-        public const byte STATE_RUN = 3;
-        public const byte STATE_STOP = 5;
-        public const byte STATE_HALT = 8;
-        public const byte STATE_RESTART = 10;
+        public const byte STATE_RUN = 8;
+        public const byte STATE_STOP = 4;
+        public const byte STATE_HALT = 10;
+        public const byte STATE_RESTART = 5;
 
         public S7DWStation(InternalAddress address)
         {
@@ -157,7 +157,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
         public InternalAddress Address { get; private set; }
 
         /// <summary>
-        /// Operating state as SZL 0x424 reports it: RUN 3, STOP 5, HALT 8, RESTART 10.
+        /// Operating state as SZL 0x424 reports it: RUN 8, STOP 4, HALT 10, RESTART (startup) 5.
         /// </summary>
         public byte OperatingState { get; set; }
 

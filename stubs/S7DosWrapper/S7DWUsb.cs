@@ -169,7 +169,7 @@ namespace Siemens.Automation.OnlineAccess.S7DosWrapper
             m_Trace.Trace("S7DWUsb::FillUsbAddress()");
             Results.Clear();
             S7DWUsbDevice device = S7DWUsbDevice.Decode(usbBuffer);
-            Results.InvalidParameters = device == null;
+            Results.NoLocalMemoryAvailable = device == null;
             deviceAddress = device == null ? 0 : device.Address;
         }
     }
