@@ -823,7 +823,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                             }
                             this.m_S7DWConn.SetAddress_Pnio(pnioAddress.PnioApi, (int) pnioAddress.TargetType, pnioAddress.Endpoint.DeviceId, pnioAddress.Endpoint.ManufactureId, pnioAddress.Endpoint.LocalIndex);
                             this.m_Trace.Trace("S7Conn::SetAddress(): new InternalIpAddress");
-                            nodeAddr.RemStationAddress = new InternalIpAddress(ipAddress, oamIpAddress.LocalIpv4SubnetMask.GetAddressBytes());
+                            // A missing subnet mask leaves the mask empty, as for an S7 address.
+                            byte[] ipMask = new byte[0];
+                            if (oamIpAddress.LocalIpv4SubnetMask != null)
+                            {
+                                ipMask = oamIpAddress.LocalIpv4SubnetMask.GetAddressBytes();
+                            }
+                            nodeAddr.RemStationAddress = new InternalIpAddress(ipAddress, ipMask);
                         }
                         else
                         {

@@ -110,6 +110,7 @@ namespace S7SDDnet.Tests
             Assert.Equal(0, OpenClose(new DpSlaveAddress { IsS7Address = true, Rack = 0, Slot = 2, RemoteStationAddress = new OamProfibusAddress { ProfibusAddress = 4 } }));
             Assert.Equal(0, OpenClose(new DpSlaveAddress { Api = 0, Scl = 1, RemoteStationAddress = new OamProfibusAddress { ProfibusAddress = 4 } }));
             Assert.Equal(0, OpenClose(new PnioAddress { RemoteStationAddress = media[3], Endpoint = new PnioEndpoint { DeviceId = 1, ManufactureId = 42, LocalIndex = 0 } }));
+            Assert.Equal(0, OpenClose(new PnioAddress { RemoteStationAddress = media[8], Endpoint = new PnioEndpoint { DeviceId = 1, ManufactureId = 42, LocalIndex = 0 } }));
             Assert.Equal(0, OpenClose(new EthernetDiscoverAddress { RemoteStationAddress = new OamMacAddress { MacAddress = mac } }));
         }
 
