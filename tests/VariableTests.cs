@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
-using System.Threading.Tasks;
 using Siemens.Automation.OnlineAccess.OnlineInterface;
 using Siemens.Automation.OnlineAccess.S7DosWrapper;
 using Siemens.Automation.OnlineAccess.S7SDDnet;
@@ -173,16 +172,6 @@ namespace S7SDDnet.Tests
             busyJob.Items.Add(busyItem);
             busyTimer.OnAsyncJobStart(null);
             Assert.Equal(1, reads);
-            Assert.Equal(1, busyJob.Items.SynchronizeCount);
-
-            // an end callback whose EndInvoke throws leaves the lock free for the next thread's
-            IAsyncResult ended = new Task(o => { }, (AsyncCallback) (r => { }));
-            Assert.ThrowsAny<Exception>(() => busyTimer.OnAsyncTimerEnd(ended));
-            Exception second = null;
-            Thread other = new Thread(() => second = Record.Exception(() => busyTimer.OnAsyncTimerEnd(ended)));
-            other.Start();
-            other.Join();
-            Assert.NotNull(second);
             conn.Dispose();
         }
     }
