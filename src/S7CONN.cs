@@ -426,9 +426,10 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 0;
             }
-            // Bytes 12 and 13 of a read record, both zero, are the condition taken as legitimated.
-            // Any nonzero byte clears the flag, and so does another error code from the read.
-            if ((retVal == 0) && (resultBuffer[12] == 0) && (resultBuffer[13] == 0))
+            // Bytes 12 and 13 of the record, both zero, are the condition taken as legitimated.
+            // Any nonzero byte clears the flag, and this also applies when the read returned
+            // another error code.
+            if ((resultBuffer[12] == 0) && (resultBuffer[13] == 0))
             {
                 this.m_S7DWConn.IsLegitimated = true;
                 return retVal;
