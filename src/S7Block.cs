@@ -308,9 +308,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     }
                 }
             }
-            // Code 276 means nothing was found, also when no row was filled; with a specific type,
-            // unused rows stay null rather than being trimmed.
-            if (blockList == null || blockList.Length == 0 || num2 == 0)
+            // Code 276 means no row was filled; with a specific type, unused rows stay null rather
+            // than being trimmed.
+            if (num2 == 0)
             {
                 m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() blocks of type {0} not found on the target", blockType));
                 return 276;
