@@ -196,12 +196,12 @@ namespace S7SDDnet.Tests
             var listener = new TextWriterTraceListener(text);
             Trace.Listeners.Add(listener);
             S7Trace trace = new S7Trace();
-            trace.Trace("J43 one");
-            trace.Trace("J43 two", 5);
-            S7Trace.TraceMe("J43 three");
+            trace.Trace("trace one");
+            trace.Trace("trace two", 5);
+            S7Trace.TraceMe("trace three");
             Trace.Listeners.Remove(listener);
             listener.Flush();
-            Assert.Matches("(?s)J43 one.*J43 two = 5.*J43 three", text.ToString());
+            Assert.Matches("(?s)trace one.*trace two = 5.*trace three", text.ToString());
         }
     }
 }
