@@ -185,8 +185,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			{
 				if (m_Timer != null)
 				{
-					string traceStr2 = "S7TimerJob::Stop: Set Polltime to Infinity";
-					m_Trace.Trace(traceStr2);
+					m_Trace.Trace("S7TimerJob::Stop: Set Polltime to Infinity");
 					// Infinite for both due time and period pauses the timer without disposing it,
 					// so Restart can resume it.
 					m_Timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
@@ -195,8 +194,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 				//if timer is already disposed do NOTHING
 			catch(System.ObjectDisposedException)
 			{
-				string traceStr3 = "S7TimerJob::Stop m_Timer is already Disposed()";
-				m_Trace.Trace(traceStr3);
+				m_Trace.Trace("S7TimerJob::Stop m_Timer is already Disposed()");
 			}
 		}
 
@@ -338,17 +336,15 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			try {
 				if (m_Timer !=null)
 				{
-					string traceStr2 = "S7TimerJob::Restart: Change Timer to Polltime again";
-					m_Trace.Trace(traceStr2);
+					m_Trace.Trace("S7TimerJob::Restart: Change Timer to Polltime again");
 					// Due time 0 makes the restarted timer poll at once, as CreateTimer does.
-					m_Timer.Change((uint) 0, m_PollTime);
+					m_Timer.Change(0, m_PollTime);
 				}
 		    }
 				//if timer is already disposed do NOTHING
 			catch(System.ObjectDisposedException)
 			{
-				string traceStr3 = "S7TimerJob::Restart m_Timer is already Disposed()";
-				m_Trace.Trace(traceStr3);
+				m_Trace.Trace("S7TimerJob::Restart m_Timer is already Disposed()");
 			}
 		}
 	}
