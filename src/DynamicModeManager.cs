@@ -38,7 +38,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // default-built manager waits for each command to finish.
             DynamicMode = 1;
             RequestId = 0;
-            ConfirmId = (ushort)0;
+            ConfirmId = 0;
             Timeout = 0;
         }
         /// <summary>
@@ -74,7 +74,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         /// for more parameters use the other overloaded constructor, which is called by this one
         /// </summary>
         public DynamicModeManager(uint requestId, ushort confirmId) : this(
-            (ushort)1, requestId, confirmId, 0)
+            1, requestId, confirmId, 0)
         { }
     }
 }

@@ -87,7 +87,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 m_MsgLoopActive = false;
             }
 
-            return (int)0;
+            return 0;
         }
 
         /*
