@@ -190,8 +190,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
             // This message id must match the one used by UninstallSimulationNotify, or the hook is
             // not removed.
-            int SimMsgID = 1039; // PMC_MSG_SIMULATE + WM_USER
-            return m_S7DWSimulation.InstallSimulationNotify(hWnd, SimMsgID);
+            return m_S7DWSimulation.InstallSimulationNotify(hWnd, S7Conn.SIMULATION_RECEIVE);
         }
 
         /*
@@ -204,8 +203,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         {
             m_Trace.Trace("S7Simulation: UninstallSimulationNotify");
             IntPtr hWnd = S7MessageLoopManager.HWnd;
-            var simMsgId = 1039; // PMC_MSG_SIMULATE + WM_USER
-            var myResult = m_S7DWSimulation.UninstallSimulationNotify(hWnd, simMsgId);
+            var myResult = m_S7DWSimulation.UninstallSimulationNotify(hWnd, S7Conn.SIMULATION_RECEIVE);
             // The loop is released even when the uninstall fails, and the uninstall result is
             // still returned.
             KillMsgHandler();
