@@ -209,7 +209,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 // With no dynamic manager, mode 0 is passed, which is neither of the documented
                 // modes 1 or 2.
-                result = m_S7DwEprom.Open((ushort)0, oamMode, resultBuffer, ref readBytes);
+                result = m_S7DwEprom.Open(0, oamMode, resultBuffer, ref readBytes);
             }
             else
             {
@@ -251,7 +251,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
             if (dynamicMode == null)
             {
-                result = m_S7DwEprom.Ping((ushort)0);
+                result = m_S7DwEprom.Ping(0);
             }
             else
             {
@@ -283,7 +283,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
             if (dynamicMode == null)
             {
-                result = m_S7DwEprom.InfoPing((ushort)0);
+                result = m_S7DwEprom.InfoPing(0);
             }
             else
             {
@@ -810,7 +810,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             if (dynamicMode == null)
             {
                 // With no dynamic manager, mode 0 and zero ids are sent.
-                result = m_S7DwEprom.BesyUpdate(hwnd, (ushort)0, 0, (ushort)0,
+                result = m_S7DwEprom.BesyUpdate(hwnd, 0, 0, 0,
                     besyFileName, appKenn, ldStorageFormat, ldComponentFormat);
             }
             else
@@ -868,7 +868,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
             if (dynamicMode == null)
             {
-                result = m_S7DwEprom.Close(hwnd, (ushort)0, 0, (ushort)0);
+                result = m_S7DwEprom.Close(hwnd, 0, 0, 0);
             }
             else
             {
