@@ -56,7 +56,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // A null dynamicMode is sent as mode, request id and confirm id all zero. The same
             // convention is used throughout this class.
             int   er = dynamicMode == null ? 
-                m_S7DWUsb.GetDetailedInfo(dialogHwnd, (ushort) 0, (uint)0, (ushort) 0, deviceAddress, 
+                m_S7DWUsb.GetDetailedInfo(dialogHwnd, 0, 0, 0, deviceAddress, 
 				ref deviceRelease, ref deviceProtocol, ref vendorId, ref productId, ref serialNumber, ref deviceName) :
 				m_S7DWUsb.GetDetailedInfo(dialogHwnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, deviceAddress, 
 				ref deviceRelease, ref deviceProtocol, ref vendorId, ref productId, ref serialNumber, ref deviceName);
@@ -96,7 +96,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			{
 				// This overload passes a ushort release and orders the ref arguments differently
 				// from the byte[] overload.
-				er = m_S7DWUsb.GetDetailedInfo(dialogHwnd, (ushort) 0, (uint) 0, (ushort) 0, deviceAddress, 
+				er = m_S7DWUsb.GetDetailedInfo(dialogHwnd, 0, 0, 0, deviceAddress, 
 				ref vendorId, ref productId, ref serialNumber, ref deviceName, ref deviceRelease, ref deviceProtocol);
 
 			}
@@ -132,7 +132,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			}
 			else
 			{
-				er = m_S7DWUsb.GetDeviceAddress(dialogHwnd, (ushort) 0 , (uint) 0, (ushort) 0 , (int) vendorId, (int) productId, serialNumber, ref deviceAddress);
+				er = m_S7DWUsb.GetDeviceAddress(dialogHwnd, 0, 0, 0, (int) vendorId, (int) productId, serialNumber, ref deviceAddress);
 			}
 			// Checked in this order, so a wrong device name wins over invalid parameters, which
 			// wins over a memory shortage, and each one wins over er.
@@ -199,7 +199,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
 			if (dynamicMode == null)
 			{
-				er = m_S7DWUsb.GetDetailedInfo(dialogHwnd, (ushort) 0, (uint) 0, (ushort) 0, deviceAddress, 
+				er = m_S7DWUsb.GetDetailedInfo(dialogHwnd, 0, 0, 0, deviceAddress, 
                     ref deviceRelease, ref deviceProtocol, ref vendorId, ref productId, ref serialNumber, ref deviceName);
 			}
 			else
@@ -209,7 +209,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			}
 			// Results are copied back only for synchronous calls or Type1 dynamic mode. In other
 			// modes the data is assumed to arrive later, so the node is left unchanged.
-			if (dynamicMode == null || (int) dynamicMode.DynamicMode == (int) DynamicModeType.Type1)
+			if (dynamicMode == null || dynamicMode.DynamicMode == (int) DynamicModeType.Type1)
 			{
 				if (er == 0)
 				{
@@ -267,7 +267,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			}
 			else
 			{
-				er = m_S7DWUsb.GetDeviceAddress(dialogHwnd, (ushort) 0 , (uint) 0 , (ushort) 0,
+				er = m_S7DWUsb.GetDeviceAddress(dialogHwnd, 0, 0, 0,
 											  usbAddress.SerialNumber, usbAddress.VendorId, usbAddress.ProductId, out deviceAddress);
 			}
 			// Written before the memory check, so the node receives the out value even when the
