@@ -196,8 +196,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             IntPtr hWnd = S7MessageLoopManager.HWnd;
             // The reset goes through the debug wrapper of this connection, so the node must have
             // been built with a connection.
-            S7DWDebug MyDwDebug = m_MyConn.Debug.DWDebug;
-            return m_S7DWNode.ClearRemoteMC(MyDwDebug, hWnd);
+            return m_S7DWNode.ClearRemoteMC(m_MyConn.Debug.DWDebug, hWnd);
         }
 
         /*
