@@ -100,7 +100,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // The native layer reports the aborted operation as an int, and the cast passes it to
             // S7FunctionType unchanged.
             int retVal = this.m_S7DWConn.AbortAsyncRequest(hWnd, dynamicMode.RequestId, ref operationId, ref plcRequestId, ref readBytes);
-            functionType = (S7FunctionType)((uint)operationId);
+            functionType = (S7FunctionType)operationId;
             return retVal;
         }
 
@@ -161,7 +161,6 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            int t2 = (int) TargetType;
             bool deviceType = false;
             if (TargetType == OamPnioTargetType.Multidevice)
             {
@@ -176,7 +175,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // release m_S7DWConn in the middle of a walk.
             lock (this.m_S7DWConnLock)
             {
-                retVal = this.m_S7DWConn.DirEndpointMap_first(ref walkHandle, t2, deviceType, IpAddress);
+                retVal = this.m_S7DWConn.DirEndpointMap_first(ref walkHandle, (int) TargetType, deviceType, IpAddress);
                 if (retVal != 0)
                 {
                     return retVal;
@@ -189,8 +188,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     {
                         // This makes a separate copy of the returned string before it is handed to
                         // the collection.
-                        string str = new string(IpAddressFound.ToCharArray());
-                        EndPointCollection.Create(DeviceId, ManuId, LocalIndex, str);
+                        EndPointCollection.Create(DeviceId, ManuId, LocalIndex, new string(IpAddressFound.ToCharArray()));
                         // An all-zero endpoint is still added to the collection, but it then ends
                         // the walk as a terminator.
                         if (((DeviceId == 0) && (ManuId == 0)) && (LocalIndex == 0))
@@ -265,7 +263,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 0;
             }
-            functionType = (S7FunctionType)((uint)intFunctionType);
+            functionType = (S7FunctionType)intFunctionType;
             return retVal;
         }
 
@@ -372,14 +370,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         public int LoadUserProgrammEnd(DynamicModeManager dynamicMode, long flags, IntPtr programmHandle)
         {
             this.m_Trace.Trace("S7Conn::LoadUserProgrammEnd()");
-            int ret = 0;
             IntPtr hwnd = S7MessageLoopManager.HWnd;
             if (dynamicMode != null)
             {
                 return this.m_S7DWConn.LoadUserProgrammEnd(hwnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, flags, programmHandle);
             }
-            ret = this.m_S7DWConn.LoadUserProgrammEnd(hwnd, 0, 0, 0, flags, programmHandle);
-            return ret;
+            return this.m_S7DWConn.LoadUserProgrammEnd(hwnd, 0, 0, 0, flags, programmHandle);
         }
 
         public int LoadUserProgrammInit(long programmLength, long blockNumber, ref IntPtr programmHandle)
@@ -466,7 +462,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     retVal = this.m_S7DWConn.ReadSzl(hWnd, 0, 0, 0, id, index, ref resultBuffer, ref readBytes);
                 }
             }
-            while ((IsCpuResourceError(retVal) && (++numRetries < 10)));
+            while ((IsCpuResourceError(retVal) && (++numRetries < MAXCPURESOURCEERRORS)));
             return retVal;
         }
 
@@ -483,9 +479,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            int id = szlCommand.SzlId;
-            int index = szlCommand.Index;
-            return this.ReadSzlObjectWithRetryOnResourceError(dynamicMode, id, index, ref resultBuffer);
+            return this.ReadSzlObjectWithRetryOnResourceError(dynamicMode, szlCommand.SzlId, szlCommand.Index, ref resultBuffer);
         }
 
         private int ReadSzlObjectWithRetryOnResourceError(DynamicModeManager dynamicMode, int id, int index, ref byte[] resultBuffer)
@@ -504,7 +498,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     retVal = this.m_S7DWConn.ReadSzlObject(hWnd, 0, 0, 0, id, index, ref resultBuffer);
                 }
             }
-            while ((IsCpuResourceError(retVal) && (++numRetries < 10)));
+            while ((IsCpuResourceError(retVal) && (++numRetries < MAXCPURESOURCEERRORS)));
             return retVal;
         }
 
@@ -546,8 +540,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            int Flags = (int) flags;
-            return this.m_S7DWConn.RegisterMsgMode(hWnd, modeRequested, dynMng.RequestId, dynMng.ConfirmId, userName, Flags);
+            return this.m_S7DWConn.RegisterMsgMode(hWnd, modeRequested, dynMng.RequestId, dynMng.ConfirmId, userName, (int) flags);
         }
 
         public int SetAddress(IOamAddress iAddress)
@@ -578,7 +571,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         this.SetRoutingAddress(s7Address);
                         break;
                     }
-                    IMediumAddress pout = null;
+                    IMediumAddress mediumAddress = null;
                     S7DWAddress nodeAddr = null;
                     // A VMD-id address with no medium falls back to an MPI station address built
                     // from the VMD id.
@@ -590,11 +583,11 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         nodeAddr.ResourceId = (byte) ResourceId;
                         if (s7Address.RemoteStationAddress != null)
                         {
-                            pout = s7Address.RemoteStationAddress;
+                            mediumAddress = s7Address.RemoteStationAddress;
                         }
                         else
                         {
-                            pout = null;
+                            mediumAddress = null;
                             nodeAddr.RemStationAddress = new InternalMpiAddress((byte) s7Address.VmdId);
                         }
                     }
@@ -602,33 +595,33 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     {
                         this.m_Trace.Trace("S7Conn::SetAddress(): new S7DWAddress");
                         nodeAddr = new S7DWAddress((byte) ((IOamS7Address) s7Address).ResourceId, (byte) s7Address.Rack, (byte) s7Address.Slot);
-                        pout = s7Address.RemoteStationAddress;
+                        mediumAddress = s7Address.RemoteStationAddress;
                     }
                     // If no medium address is given, NodeAddress is stored without a remote
                     // station address.
-                    if (pout != null)
+                    if (mediumAddress != null)
                     {
                         this.m_Trace.Trace("S7Conn::SetAddress(): (mediumAddress != nullptr)");
-                        this.m_MediumAddress = pout;
-                        switch (pout.ProtocolType)
+                        this.m_MediumAddress = mediumAddress;
+                        switch (mediumAddress.ProtocolType)
                         {
                             case OamProtocolType.OamProtocolMpi:
                             {
-                                IOamMpiAddress oamMpiAddress = pout as IOamMpiAddress;
+                                IOamMpiAddress oamMpiAddress = mediumAddress as IOamMpiAddress;
                                 this.m_Trace.Trace("S7Conn::SetAddress(): new InternalMpiAddress");
                                 nodeAddr.RemStationAddress = new InternalMpiAddress((byte) oamMpiAddress.MpiAddress);
                                 break;
                             }
                             case OamProtocolType.OamProtocolProfibus:
                             {
-                                IOamProfibusAddress oamProfibusAddress = pout as IOamProfibusAddress;
+                                IOamProfibusAddress oamProfibusAddress = mediumAddress as IOamProfibusAddress;
                                 this.m_Trace.Trace("S7Conn::SetAddress(): new InternalPbAddress");
                                 nodeAddr.RemStationAddress = new InternalPbAddress((byte) oamProfibusAddress.ProfibusAddress);
                                 break;
                             }
                             case OamProtocolType.OamProtocolVirtualS7MultipointInterface:
                             {
-                                IOamSoftbusAddress oamSoftbusAddress = pout as IOamSoftbusAddress;
+                                IOamSoftbusAddress oamSoftbusAddress = mediumAddress as IOamSoftbusAddress;
                                 this.m_Trace.Trace("S7Conn::SetAddress(): new InternalPbAddress for VirtualS7RackBackplaneBus");
                                 nodeAddr.RemStationAddress = new InternalPbAddress((byte) oamSoftbusAddress.SoftbusAddress);
                                 break;
@@ -637,7 +630,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                             {
                                 byte[] ipAddress = new byte[0];
                                 byte[] ipMask = new byte[0];
-                                IOamInternetProtocolAddress oamIpAddress = pout as IOamInternetProtocolAddress;
+                                IOamInternetProtocolAddress oamIpAddress = mediumAddress as IOamInternetProtocolAddress;
                                 if (oamIpAddress.InternetProtocolAddress == null)
                                 {
                                     return 20755;
@@ -662,7 +655,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                             }
                             case OamProtocolType.OamProtocolEthernet:
                             {
-                                IOamMacAddress oamMacAddress = pout as IOamMacAddress;
+                                IOamMacAddress oamMacAddress = mediumAddress as IOamMacAddress;
                                 if (oamMacAddress.MacAddress != null)
                                 {
                                     nodeAddr.RemStationAddress = new InternalMacAddress(oamMacAddress.MacAddress);
@@ -675,14 +668,14 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                             }
                             case OamProtocolType.OamProtocolUsb:
                             {
-                                IOamS7USBAddress oamS7USBAddr = pout as IOamS7USBAddress;
+                                IOamS7USBAddress oamS7USBAddr = mediumAddress as IOamS7USBAddress;
                                 this.m_Trace.Trace("S7Conn::SetAddress(): new InternalUsbAddress");
                                 nodeAddr.RemStationAddress = new InternalUsbAddress(oamS7USBAddr.VendorId, oamS7USBAddr.ProductId, oamS7USBAddr.SerialNumber);
                                 break;
                             }
                             case OamProtocolType.OamProtocolSinautWan:
                             {
-                                IOamSinautWanAddress oamSinaWan = pout as IOamSinautWanAddress;
+                                IOamSinautWanAddress oamSinaWan = mediumAddress as IOamSinautWanAddress;
                                 this.m_Trace.Trace("S7Conn::SetAddress(): new InternalSinautWanAddress");
                                 nodeAddr.RemStationAddress = new InternalSinautWanAddress((byte) oamSinaWan.WanAddress);
                                 break;
@@ -1735,7 +1728,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         {
             get
             {
-                return (long) this.m_S7DWConn.TransferedBytes;
+                return this.m_S7DWConn.TransferedBytes;
             }
             set
             {
