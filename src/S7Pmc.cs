@@ -45,10 +45,10 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // dynamicMode must be provided by DynamicModeManager which already checked if it's needed or not
             if (dynamicMode != null)
                 // use request of dynamicManager
-                result = m_S7DWPmc.PmcUpdate(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, (ushort)5 , requestBuffer, ref resultBuffer);
+                result = m_S7DWPmc.PmcUpdate(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, 5, requestBuffer, ref resultBuffer);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWPmc.PmcUpdate(hWnd, (ushort)0, (uint)0, (ushort)0, requestBuffer, ref resultBuffer);
+                result = m_S7DWPmc.PmcUpdate(hWnd, 0, 0, 0, requestBuffer, ref resultBuffer);
 
             return result;
         }
@@ -75,10 +75,10 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // dynamicMode must be provided by DynamicModeManager which already checked if it's needed or not
             if (dynamicMode != null)
                 // use request of dynamicManager
-                result = m_S7DWPmc.PmcMsgMode(hWnd, userName, dynamicMode.DynamicMode, dynamicMode.RequestId, (ushort)0, requestBuffer, ref resultBuffer);
+                result = m_S7DWPmc.PmcMsgMode(hWnd, userName, dynamicMode.DynamicMode, dynamicMode.RequestId, 0, requestBuffer, ref resultBuffer);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWPmc.PmcMsgMode(hWnd, userName, (ushort)0, (uint)0, (ushort)0, requestBuffer, ref resultBuffer);
+                result = m_S7DWPmc.PmcMsgMode(hWnd, userName, 0, 0, 0, requestBuffer, ref resultBuffer);
 
             return result;
         }
@@ -121,10 +121,10 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // dynamicMode must be provided by DynamicModeManager which already checked if it's needed or not
             if (dynamicMode != null)
                 // use request of dynamicManager
-                result = m_S7DWPmc.PmcMsgAck(hWnd, functionId, dynamicMode.DynamicMode, dynamicMode.RequestId, (ushort)5, requestBuffer, ref resultBuffer);
+                result = m_S7DWPmc.PmcMsgAck(hWnd, functionId, dynamicMode.DynamicMode, dynamicMode.RequestId, 5, requestBuffer, ref resultBuffer);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWPmc.PmcMsgAck(hWnd, functionId, (ushort)0, (uint)0, (ushort)0, requestBuffer, ref resultBuffer);
+                result = m_S7DWPmc.PmcMsgAck(hWnd, functionId, 0, 0, 0, requestBuffer, ref resultBuffer);
 
             return result;
         }
