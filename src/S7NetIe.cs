@@ -36,8 +36,8 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             // The flags are widened to long here only to match the native call; the scan object is
             // the only source, so the ieFlags of other overloads play no part in this one.
-            long ieFlags = (long)oamIeScanInternal.Flags;
-            byte[] array = new byte[6];
+            long ieFlags = oamIeScanInternal.Flags;
+            byte[] filterMac = new byte[6];
             byte safetyItems = 0;
             byte[] typeOfFilter = new byte[3];
             bool bUseFilterMac;
@@ -49,7 +49,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 bUseFilterMac = true;
                 for (int i = 0; i <= 5; i++)
                 {
-                    array[i] = oamIeScanInternal.Filter.MacAddress.MacAddress[i];
+                    filterMac[i] = oamIeScanInternal.Filter.MacAddress.MacAddress[i];
                 }
             }
             else
@@ -60,7 +60,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 bUseFilterMac = false;
                 for (int j = 0; j <= 5; j++)
                 {
-                    array[j] = byte.MaxValue;
+                    filterMac[j] = byte.MaxValue;
                 }
             }
 
@@ -69,7 +69,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             bool[] bUseIdOfFilterItem = null;
             string typeOfItemString = null;
             string nameOfItemString = null;
-            byte[] array2 = null;
+            byte[] deviceIdOfStation = null;
             bool bUsePnioId;
             if (oamIeScanInternal.Filter != null && oamIeScanInternal.Filter.Items != null)
             {
@@ -101,8 +101,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     // Each item sets only its own flag in the three parallel arrays. The string
                     // and id values are single variables, so if two items use the same filter type
                     // the later one replaces the earlier value while both flags stay true.
-                    OamTypeOfIeFilter typeOfFilter2 = oamIeScanFilterItem.TypeOfFilter;
-                    switch (typeOfFilter2)
+                    switch (oamIeScanFilterItem.TypeOfFilter)
                     {
                         case OamTypeOfIeFilter.OamIeFilterOnPnioType:
                             // An item whose value is null is kept but its flag stays false, so it
@@ -127,10 +126,10 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                                 // The device id is copied rather than referenced, so later changes
                                 // to the filter item do not reach the buffer handed to the native
                                 // layer.
-                                array2 = new byte[oamIeScanFilterItem.DeviceIdOfStation.Length];
+                                deviceIdOfStation = new byte[oamIeScanFilterItem.DeviceIdOfStation.Length];
                                 for (int l = 0; l < oamIeScanFilterItem.DeviceIdOfStation.Length; l++)
                                 {
-                                    array2[l] = oamIeScanFilterItem.DeviceIdOfStation[l];
+                                    deviceIdOfStation[l] = oamIeScanFilterItem.DeviceIdOfStation[l];
                                 }
                             }
                             break;
@@ -150,11 +149,11 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // id 0; every method below follows the same convention.
             if (dynamicMode == null)
             {
-                result = m_S7DwNetIe.LifeList(dwconn, hWnd, 0, 0U, 0, ieFlags, array, safetyItems, typeOfFilter, bUseTypeOfFilterItem, bUseNameOfFilterItem, bUseIdOfFilterItem, typeOfItemString, nameOfItemString, array2, bUseFilterMac, bUsePnioId, ref nodeBuffer, ref nodeCount);
+                result = m_S7DwNetIe.LifeList(dwconn, hWnd, 0, 0U, 0, ieFlags, filterMac, safetyItems, typeOfFilter, bUseTypeOfFilterItem, bUseNameOfFilterItem, bUseIdOfFilterItem, typeOfItemString, nameOfItemString, deviceIdOfStation, bUseFilterMac, bUsePnioId, ref nodeBuffer, ref nodeCount);
             }
             else
             {
-                result = m_S7DwNetIe.LifeList(dwconn, hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ieFlags, array, safetyItems, typeOfFilter, bUseTypeOfFilterItem, bUseNameOfFilterItem, bUseIdOfFilterItem, typeOfItemString, nameOfItemString, array2, bUseFilterMac, bUsePnioId, ref nodeBuffer, ref nodeCount);
+                result = m_S7DwNetIe.LifeList(dwconn, hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ieFlags, filterMac, safetyItems, typeOfFilter, bUseTypeOfFilterItem, bUseNameOfFilterItem, bUseIdOfFilterItem, typeOfItemString, nameOfItemString, deviceIdOfStation, bUseFilterMac, bUsePnioId, ref nodeBuffer, ref nodeCount);
             }
             // An out-of-memory report from the native layer takes precedence over its return code,
             // so the caller sees 16416 even when result was zero.
@@ -191,17 +190,11 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 this.m_Trace.Trace("<< S7NetIe::FillIeAddress() : OamInvalidParameters");
                 return 20754;
             }
-            m_Trace.Trace(string.Concat(new object[]
-            {
-                "S7NetIe::FillIeAddress() : nodeNumber=",
-                nodeNumber,
-                "   identifyBuffer->Length=",
-                identifyBuffer.Length
-            }));
-            byte[] array = null;
-            bool flag = false;
+            m_Trace.Trace("S7NetIe::FillIeAddress() : nodeNumber=" + nodeNumber + "   identifyBuffer->Length=" + identifyBuffer.Length);
+            byte[] macAddress = null;
+            bool useCd7 = false;
             // The final argument 1 is passed unchanged on every call from this class.
-            int num = m_S7DwNetIe.FillIeAddress(ref array, ref flag, identifyBuffer, ref nodeBuffer, nodeNumber, 1);
+            int result = m_S7DwNetIe.FillIeAddress(ref macAddress, ref useCd7, identifyBuffer, ref nodeBuffer, nodeNumber, 1);
             if (m_S7DwNetIe.Results.NoLocalMemoryAvailable)
             {
                 return 16416;
@@ -209,13 +202,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // The MAC address of the target is replaced only when the native layer returned one,
             // so an earlier value survives a reply without a MAC; the UseCd7 flag below is written
             // in either case.
-            if (array != null)
+            if (macAddress != null)
             {
-                address.RemoteStationAddress.MacAddress = array;
+                address.RemoteStationAddress.MacAddress = macAddress;
             }
-            address.RemoteStationAddress.UseCd7 = flag;
-            m_Trace.Trace("<< S7NetIe::FillIeAddress() : returnValue=", (long)num);
-            return num;
+            address.RemoteStationAddress.UseCd7 = useCd7;
+            m_Trace.Trace("<< S7NetIe::FillIeAddress() : returnValue=", result);
+            return result;
         }
 
         /// <summary>
@@ -260,24 +253,23 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
 
             byte[] macOfStation = (macAddress != null) ? macAddress.MacAddress : null;
-            byte[] identifyBuffer2 = null;
-            int num = (dynamicMode == null) ? m_S7DwNetIe.IdentifyName(hWnd, 0, 0U, 0, stationName, macOfStation, ref identifyBuffer, ref identifyBuffer2) : m_S7DwNetIe.IdentifyName(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, stationName, macOfStation, ref identifyBuffer, ref identifyBuffer2);
+            byte[] identifyReply = null;
+            int result = (dynamicMode == null) ? m_S7DwNetIe.IdentifyName(hWnd, 0, 0U, 0, stationName, macOfStation, ref identifyBuffer, ref identifyReply) : m_S7DwNetIe.IdentifyName(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, stationName, macOfStation, ref identifyBuffer, ref identifyReply);
             // In any dynamic mode other than 1 the result is returned without filling ieAddress,
             // since the data is not yet available in this call; only mode 1 or no manager decodes
             // the reply.
             if (dynamicMode != null && dynamicMode.DynamicMode != 1)
             {
-                return num;
+                return result;
             }
-            if (num != 0)
+            if (result != 0)
             {
-                return num;
+                return result;
             }
             // A fresh empty node buffer is passed as node 0 so FillIeAddress has a target;
             // ieAddress must not be null here or FillIeAddress returns the invalid-parameter code.
-            byte[] array = new byte[0];
-            num = this.FillIeAddress(ieAddress, identifyBuffer2, ref array, 0);
-            return num;
+            byte[] nodeBuffer = new byte[0];
+            return this.FillIeAddress(ieAddress, identifyReply, ref nodeBuffer, 0);
         }
 
         public int SetNameOfStation(DynamicModeManager dynamicMode, string stationName, IOamMacAddress macAddress, uint ieFlags)
@@ -317,7 +309,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         public int GetIeParam(DynamicModeManager dynamicMode, IOamIpStationParam stationParam, uint ieFlags)
         {
             m_Trace.Trace("S7NetIe::GetIeParam() >>");
-            int num;
+            int result;
             IntPtr hWnd = S7MessageLoopManager.HWnd;
             if (stationParam == null)
             {
@@ -331,25 +323,25 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             IPAddress internetProtocolAddress;
             IPAddress localIpv4SubnetMask;
             IPAddress localDefaultRouter;
-            IPAddress ip;
-            int num2;
-            IPAddress localIpv4SubnetMask2;
-            IPAddress localDefaultRouter2;
-            int value;
+            IPAddress dhcpIpAddress;
+            int dhcpIpActive;
+            IPAddress dhcpSubnetMask;
+            IPAddress dhcpDefaultRouter;
+            int nextDhcpDatasetId;
             byte optionCode;
             byte[] optionValues;
-            int num3;
-            IPAddress ip2;
-            IPAddress localIpv4SubnetMask3;
-            IPAddress localDefaultRouter3;
-            string text;
+            int dnsIpActive;
+            IPAddress dnsIpAddress;
+            IPAddress dnsSubnetMask;
+            IPAddress dnsDefaultRouter;
+            string hostname;
             if (dynamicMode == null)
             {
-                num = m_S7DwNetIe.GetIeParam(hWnd, 0, 0U, 0, macAddress, useCd, out ipActive, out internetProtocolAddress, out localIpv4SubnetMask, out localDefaultRouter, out ip, out num2, out localIpv4SubnetMask2, out localDefaultRouter2, out value, out optionCode, out optionValues, out num3, out ip2, out localIpv4SubnetMask3, out localDefaultRouter3, out text, ieFlags);
+                result = m_S7DwNetIe.GetIeParam(hWnd, 0, 0U, 0, macAddress, useCd, out ipActive, out internetProtocolAddress, out localIpv4SubnetMask, out localDefaultRouter, out dhcpIpAddress, out dhcpIpActive, out dhcpSubnetMask, out dhcpDefaultRouter, out nextDhcpDatasetId, out optionCode, out optionValues, out dnsIpActive, out dnsIpAddress, out dnsSubnetMask, out dnsDefaultRouter, out hostname, ieFlags);
             }
             else
             {
-                num = m_S7DwNetIe.GetIeParam(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, macAddress, useCd, out ipActive, out internetProtocolAddress, out localIpv4SubnetMask, out localDefaultRouter, out ip, out num2, out localIpv4SubnetMask2, out localDefaultRouter2, out value, out optionCode, out optionValues, out num3, out ip2, out localIpv4SubnetMask3, out localDefaultRouter3, out text, ieFlags);
+                result = m_S7DwNetIe.GetIeParam(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, macAddress, useCd, out ipActive, out internetProtocolAddress, out localIpv4SubnetMask, out localDefaultRouter, out dhcpIpAddress, out dhcpIpActive, out dhcpSubnetMask, out dhcpDefaultRouter, out nextDhcpDatasetId, out optionCode, out optionValues, out dnsIpActive, out dnsIpAddress, out dnsSubnetMask, out dnsDefaultRouter, out hostname, ieFlags);
             }
             // The invalid-address check comes before the dynamic-mode check, so 20755 is returned
             // in every mode and no fields are updated.
@@ -362,7 +354,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // on success, so a failed or pending read leaves stationParam unchanged.
             if (dynamicMode == null || dynamicMode.DynamicMode == 1)
             {
-                if (num == 0)
+                if (result == 0)
                 {
                     stationParam.LocalIpParam.IpActive = ipActive;
                     stationParam.LocalIpParam.InternetProtocolAddress = internetProtocolAddress;
@@ -371,23 +363,23 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     IOamDhcpAddress dhcpParam = stationParam.DhcpParam;
                     // DhcpParam and dhcpParam refer to the same object; the mixed access writes
                     // the same target.
-                    stationParam.DhcpParam.IpActive = num2;
-                    stationParam.DhcpParam.InternetProtocolAddress = ip;
-                    dhcpParam.LocalIpv4SubnetMask = localIpv4SubnetMask2;
-                    dhcpParam.LocalDefaultRouter = localDefaultRouter2;
-                    dhcpParam.NextDhcpDatasetId = value;
+                    stationParam.DhcpParam.IpActive = dhcpIpActive;
+                    stationParam.DhcpParam.InternetProtocolAddress = dhcpIpAddress;
+                    dhcpParam.LocalIpv4SubnetMask = dhcpSubnetMask;
+                    dhcpParam.LocalDefaultRouter = dhcpDefaultRouter;
+                    dhcpParam.NextDhcpDatasetId = nextDhcpDatasetId;
                     dhcpParam.OptionCode1 = optionCode;
                     dhcpParam.OptionValues = optionValues;
                     IOamDnsAddress dnsParam = stationParam.DnsParam;
-                    dnsParam.IpActive = num3;
-                    dnsParam.InternetProtocolAddress = ip2;
-                    dnsParam.LocalIpv4SubnetMask = localIpv4SubnetMask3;
-                    dnsParam.LocalDefaultRouter = localDefaultRouter3;
-                    dnsParam.Hostname = text;
+                    dnsParam.IpActive = dnsIpActive;
+                    dnsParam.InternetProtocolAddress = dnsIpAddress;
+                    dnsParam.LocalIpv4SubnetMask = dnsSubnetMask;
+                    dnsParam.LocalDefaultRouter = dnsDefaultRouter;
+                    dnsParam.Hostname = hostname;
                 }
             }
             m_Trace.Trace("S7NetIe::GetIeParam() <<");
-            return num;
+            return result;
         }
 
         public int SetIpParam(DynamicModeManager dynamicMode, IOamIpStationParam stationParam, uint ieFlags)
@@ -411,7 +403,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         public int SetIeParam(IeParamType paramType, DynamicModeManager dynamicMode, IOamIpStationParam stationParam, uint ieFlags)
         {
             m_Trace.Trace("S7NetIe::SetIeParam()");
-            int num;
+            int result;
             IntPtr hWnd = S7MessageLoopManager.HWnd;
             // LocalIpParam is required for every parameter type, including DHCP and DNS, which do
             // not read it.
@@ -445,7 +437,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         IPAddress localIpv4SubnetMask = stationParam.LocalIpParam.LocalIpv4SubnetMask;
                         IPAddress localDefaultRouter = stationParam.LocalIpParam.LocalDefaultRouter;
                         int ipActive = stationParam.LocalIpParam.IpActive;
-                        num = this.m_S7DwNetIe.SetIpParam(hWnd, dynMode, reqID, confirmID, ieFlags, macAddress, useCd, permanentStorage, internetProtocolAddress, localIpv4SubnetMask, localDefaultRouter, ipActive);
+                        result = this.m_S7DwNetIe.SetIpParam(hWnd, dynMode, reqID, confirmID, ieFlags, macAddress, useCd, permanentStorage, internetProtocolAddress, localIpv4SubnetMask, localDefaultRouter, ipActive);
                         break;
                     }
                 case IeParamType.Dhcp:
@@ -467,7 +459,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         int nextDhcpDatasetId = dhcpParam.NextDhcpDatasetId;
                         byte optionCode1 = dhcpParam.OptionCode1;
                         byte[] optionValues = dhcpParam.OptionValues;
-                        num = this.m_S7DwNetIe.SetDhcpParam(hWnd, dynMode, reqID, confirmID, ieFlags, macAddress, useCd, permanentStorage, internetProtocolAddress, localIpv4SubnetMask, localDefaultRouter, ipActive, localDefaultRouter2, nextDhcpDatasetId, optionCode1, optionValues);
+                        result = this.m_S7DwNetIe.SetDhcpParam(hWnd, dynMode, reqID, confirmID, ieFlags, macAddress, useCd, permanentStorage, internetProtocolAddress, localIpv4SubnetMask, localDefaultRouter, ipActive, localDefaultRouter2, nextDhcpDatasetId, optionCode1, optionValues);
                         break;
                     }
                 case IeParamType.Dns:
@@ -483,7 +475,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         int ipActive = dnsParam.IpActive;
                         IPAddress localDefaultRouter2 = dnsParam.LocalDefaultRouter;
                         string hostname = dnsParam.Hostname;
-                        num = this.m_S7DwNetIe.SetDnsParam(hWnd, dynMode, reqID, confirmID, ieFlags, macAddress, useCd, permanentStorage, internetProtocolAddress, localIpv4SubnetMask, localDefaultRouter, ipActive, localDefaultRouter2, hostname);
+                        result = this.m_S7DwNetIe.SetDnsParam(hWnd, dynMode, reqID, confirmID, ieFlags, macAddress, useCd, permanentStorage, internetProtocolAddress, localIpv4SubnetMask, localDefaultRouter, ipActive, localDefaultRouter2, hostname);
                         break;
                     }
                 default:
@@ -499,7 +491,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 16416;
             }
-            return num;
+            return result;
         }
 
         public int ShowLocation(DynamicModeManager dynamicMode, IOamMacAddress macAddress, byte modifier, uint ieFlags)
@@ -510,12 +502,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            int num = (dynamicMode == null) ? m_S7DwNetIe.ShowLocation(hWnd, 0, 0U, 0, macAddress.MacAddress, macAddress.UseCd7, modifier, ieFlags) : m_S7DwNetIe.ShowLocation(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, macAddress.MacAddress, macAddress.UseCd7, modifier, ieFlags);
+            int result = (dynamicMode == null) ? m_S7DwNetIe.ShowLocation(hWnd, 0, 0U, 0, macAddress.MacAddress, macAddress.UseCd7, modifier, ieFlags) : m_S7DwNetIe.ShowLocation(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, macAddress.MacAddress, macAddress.UseCd7, modifier, ieFlags);
             if (m_S7DwNetIe.Results.InvalidAddress)
             {
-                num = 20755;
+                result = 20755;
             }
-            return num;
+            return result;
         }
 
         public int GetDataset(DynamicModeManager dynamicMode, byte[] requestBuffer, ref byte[] resultBuffer, uint ieFlags, ref int readBytes)
@@ -557,9 +549,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         {
             m_Trace.Trace("S7NetIe::SetNetworkParam() >>");
             IntPtr hWnd = S7MessageLoopManager.HWnd;
-            int num = (dynamicMode == null) ? m_S7DwNetIe.SetNetworkParam(hWnd, 0, 0U, 0, (short)maximumRepeat, (int)timeout, (int)discoverTime, ieFlags) : m_S7DwNetIe.SetNetworkParam(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, (short)maximumRepeat, (int)timeout, (int)discoverTime, ieFlags);
+            int result = (dynamicMode == null) ? m_S7DwNetIe.SetNetworkParam(hWnd, 0, 0U, 0, maximumRepeat, timeout, discoverTime, ieFlags) : m_S7DwNetIe.SetNetworkParam(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, maximumRepeat, timeout, discoverTime, ieFlags);
             m_Trace.Trace("S7NetIe::SetNetworkParam() <<");
-            return num;
+            return result;
         }
 
         public int SetNetworkParam(DynamicModeManager dynamicMode, IOamIeNetworkParams networkParams, uint ieFlags)
@@ -586,14 +578,14 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 return 20754;
             }
             IPAddress freeIpaddress = null;
-            int num = (dynamicMode == null) ? m_S7DwNetIe.SearchForFreeIPAddress(hWnd, 0, 0U, 0, ipFirst, ipLast, subNetMask, ref freeIpaddress, ieFlags) : m_S7DwNetIe.SearchForFreeIPAddress(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ipFirst, ipLast, subNetMask, ref freeIpaddress, ieFlags);
+            int result = (dynamicMode == null) ? m_S7DwNetIe.SearchForFreeIPAddress(hWnd, 0, 0U, 0, ipFirst, ipLast, subNetMask, ref freeIpaddress, ieFlags) : m_S7DwNetIe.SearchForFreeIPAddress(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ipFirst, ipLast, subNetMask, ref freeIpaddress, ieFlags);
             // The caller's address object is changed only when a free address was found, so a
             // failed search leaves its previous value in place.
             if (freeIpaddress != null)
             {
                 ipAddress.InternetProtocolAddress = freeIpaddress;
             }
-            return num;
+            return result;
         }
 
         public int CheckIsIpAddressFree(DynamicModeManager dynamicMode, IOamInternetProtocolAddress ipAddress, uint ieFlags)
@@ -607,12 +599,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // Address and mask are sent as raw bytes, so the length depends on the address family;
             // an IPv6 address would yield 16 bytes instead of 4.
             byte[] addressBytes = ipAddress.InternetProtocolAddress.GetAddressBytes();
-            byte[] addressBytes2 = ipAddress.LocalIpv4SubnetMask.GetAddressBytes();
+            byte[] subnetMaskBytes = ipAddress.LocalIpv4SubnetMask.GetAddressBytes();
             if (dynamicMode != null)
             {
-                return m_S7DwNetIe.CheckIsIPAddressFree(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, addressBytes, addressBytes2, ieFlags);
+                return m_S7DwNetIe.CheckIsIPAddressFree(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, addressBytes, subnetMaskBytes, ieFlags);
             }
-            return m_S7DwNetIe.CheckIsIPAddressFree(hWnd, 0, 0U, 0, addressBytes, addressBytes2, ieFlags);
+            return m_S7DwNetIe.CheckIsIPAddressFree(hWnd, 0, 0U, 0, addressBytes, subnetMaskBytes, ieFlags);
         }
 
         public int GetMacAddress(DynamicModeManager dynamicMode, IPAddress ipAddress, IOamMacAddress macAddress, uint ieFlags)
@@ -623,19 +615,19 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            byte[] array = null;
-            int num = (dynamicMode == null) ? m_S7DwNetIe.GetMacAddress(hWnd, 0, 0U, 0, ipAddress, ref array, ieFlags) : m_S7DwNetIe.GetMacAddress(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ipAddress, ref array, ieFlags);
+            byte[] macAddressBytes = null;
+            int result = (dynamicMode == null) ? m_S7DwNetIe.GetMacAddress(hWnd, 0, 0U, 0, ipAddress, ref macAddressBytes, ieFlags) : m_S7DwNetIe.GetMacAddress(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ipAddress, ref macAddressBytes, ieFlags);
             // As in IdentifyName, the MAC is copied only in mode 1 or without a manager, and only
             // when the call succeeded.
             if (dynamicMode != null && dynamicMode.DynamicMode != 1)
             {
-                return num;
+                return result;
             }
-            if (num == 0)
+            if (result == 0)
             {
-                macAddress.MacAddress = array;
+                macAddress.MacAddress = macAddressBytes;
             }
-            return num;
+            return result;
         }
 
         public int SearchAndCreateIpAddressForPg(DynamicModeManager dynamicMode, IPAddress ipAddress, IPAddress subNetMask, uint ieFlags)
@@ -695,18 +687,18 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            int num = (dynamicMode == null) ? m_S7DwNetIe.GetAdapterInfo(hWnd, 0, 0U, 0, resultBuffer, ieFlags, ref readBytes) : m_S7DwNetIe.GetAdapterInfo(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, resultBuffer, ieFlags, ref readBytes);
+            int result = (dynamicMode == null) ? m_S7DwNetIe.GetAdapterInfo(hWnd, 0, 0U, 0, resultBuffer, ieFlags, ref readBytes) : m_S7DwNetIe.GetAdapterInfo(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, resultBuffer, ieFlags, ref readBytes);
             if (m_S7DwNetIe.Results.ResultBufferTooSmall)
             {
-                num = 20501;
+                result = 20501;
             }
-            return num;
+            return result;
         }
 
         public int GetPgIpAddressList(DynamicModeManager dynamicMode, IOamItemContainer<IOamPgIpAddressItem> container)
         {
             m_Trace.Trace("S7NetIe::GetIpAddressList");
-            int num;
+            int result;
             IntPtr hWnd = S7MessageLoopManager.HWnd;
             if (container == null)
             {
@@ -722,21 +714,21 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             // These two values are passed to the native layer unchanged on every call.
             int reserved = 287;
             int reserved2 = 16800;
-            int num2 = 0;
+            int count = 0;
             if (dynamicMode == null)
             {
-                num = m_S7DwNetIe.GetPgIpAddressList(hWnd, ref num2, 0, 0U, 0, reserved, reserved2, ref autoAddressList, ref networkAddressList, ref autoSubnetMaskList, ref startAutoAddressList, ref endAutoAddressList);
+                result = m_S7DwNetIe.GetPgIpAddressList(hWnd, ref count, 0, 0U, 0, reserved, reserved2, ref autoAddressList, ref networkAddressList, ref autoSubnetMaskList, ref startAutoAddressList, ref endAutoAddressList);
             }
             else
             {
-                num = m_S7DwNetIe.GetPgIpAddressList(hWnd, ref num2, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, reserved, reserved2, ref autoAddressList, ref networkAddressList, ref autoSubnetMaskList, ref startAutoAddressList, ref endAutoAddressList);
+                result = m_S7DwNetIe.GetPgIpAddressList(hWnd, ref count, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, reserved, reserved2, ref autoAddressList, ref networkAddressList, ref autoSubnetMaskList, ref startAutoAddressList, ref endAutoAddressList);
             }
-            if ((dynamicMode == null || dynamicMode.DynamicMode == 1) && num == 0)
+            if ((dynamicMode == null || dynamicMode.DynamicMode == 1) && result == 0)
             {
-                // num2 is the count reported by the native layer; each of the five arrays must
+                // count is the number reported by the native layer; each of the five arrays must
                 // hold at least that many entries, or indexing throws. One container item is
                 // created per entry, so repeated calls append rather than replace.
-                for (int i = 0; i < num2; i++)
+                for (int i = 0; i < count; i++)
                 {
                     IOamPgIpAddressItem oamPgIpAddressItem = container.CreateItem();
                     oamPgIpAddressItem.AutoAddress = autoAddressList[i];
@@ -746,7 +738,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     oamPgIpAddressItem.EndAutoAddress = endAutoAddressList[i];
                 }
             }
-            return num;
+            return result;
         }
 
         /// <summary>
