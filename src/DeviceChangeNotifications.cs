@@ -34,9 +34,9 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
     public int RegisterHardwareChanges(Guid Guid)
     {
       m_Trace.Trace("DeviceChangeNotifications::RegisterHardwareChanges()");
-      IntPtr IntPtr = S7MessageLoopManager.HWnd;
+      IntPtr hWnd = S7MessageLoopManager.HWnd;
 
-      return m_DWDeviceChangeNotifications.RegisterHardwareChanges(IntPtr, Guid);
+      return m_DWDeviceChangeNotifications.RegisterHardwareChanges(hWnd, Guid);
     }
 
     public void UnRegisterHardwareChanges(Guid Guid)
