@@ -65,7 +65,6 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 case OamBlockType.FB:
                 case OamBlockType.SFB:
                     {
-                        int blockNumber = blkInfoNr;
                         OamBlockLanguage blockLanguage = (OamBlockLanguage)blkInfoLanguage;
                         OamBlockBitmaps oamBlockBitmaps = (OamBlockBitmaps)blkInfoBitmap;
                         OamBlockLocation oamBlockLocation = OamBlockLocation.Unknown;
@@ -79,7 +78,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         {
                             oamBlockLocation = OamBlockLocation.Offline;
                         }
-                        oamBlock = blockFactory.CreateBlock(oamBlockType, blockNumber, oamBlockLocation);
+                        oamBlock = blockFactory.CreateBlock(oamBlockType, blkInfoNr, oamBlockLocation);
                         // The full bitmap is stored unchanged, so the location bits are kept in it
                         // as well.
                         oamBlock.Bitmap = oamBlockBitmaps;
@@ -152,25 +151,25 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 return 20754;
             }
-            int num = ValidateHeader(headerArray);
+            int result = ValidateHeader(headerArray);
             int blockNr = 0;
             int blockType = 0;
             // Number and type are extracted even when validation failed, but they are only
             // compared when it succeeded.
             S7DWBlock.CompareBlockHeader(headerArray, ref blockNr, ref blockType);
-            if (num == 0)
+            if (result == 0)
             {
                 if (blockObj.Number != blockNr)
                 {
-                    num = 20502;
+                    result = 20502;
                 }
                 // Checked after the number, so a mismatch in both number and type reports 20503.
                 if ((int)blockObj.Type != blockType)
                 {
-                    num = 20503;
+                    result = 20503;
                 }
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -179,17 +178,17 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
         /// </summary>
         public static int ValidateHeader(byte[] headerBuffer)
         {
-            int num = 0;
+            int result = 0;
             S7DWBlock.ValidateHeader(headerBuffer, out bool headersizeInvalid, out bool blocktypeInvalid);
             if (headersizeInvalid)
             {
-                num = 20754;
+                result = 20754;
             }
             if (blocktypeInvalid)
             {
-                num = 20503;
+                result = 20503;
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -247,11 +246,11 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             int blkInfoNr = 0;
             int blkInfoBitmap = 0;
             uint numberOfBlocks = 0u;
-            int num = m_S7DwBlock.DirAllBlocks_dir1(out numberOfEntries, out blkCounter, out blockTypList);
-            if (num != 0)
+            int result = m_S7DwBlock.DirAllBlocks_dir1(out numberOfEntries, out blkCounter, out blockTypList);
+            if (result != 0)
             {
-                m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() s7blk_dir1 failed with {0}", num));
-                return num;
+                m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() s7blk_dir1 failed with {0}", result));
+                return result;
             }
             // With no entries the caller's array is left as it was.
             if (numberOfEntries > 0)
@@ -260,46 +259,46 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             IOamBlock oamBlock;
             bool continueSearch = false;
-            int num3 = 0;
-            int num2 = 0;
-            int num4 = 0;
+            int findNextResult = 0;
+            int filledRows = 0;
+            int slotIndex = 0;
             for (int i = 0; i < numberOfEntries; i++)
             {
                 // Matching compares the driver type code with the S7BlockType value cut to 16
                 // bits.
                 if (blockType == S7BlockType.AllBlocks || blockTypList[i] == (ushort)blockType)
                 {
-                    blockList[num2] = new IOamBlock[blkCounter[i]];
-                    num = m_S7DwBlock.DirAllBlocks_dir2(continueSearch, blockTypList[i], blkCounter[i], ref blkInfoLanguage, ref blkInfoType, ref blkInfoNr, ref blkInfoBitmap, ref numberOfBlocks);
+                    blockList[filledRows] = new IOamBlock[blkCounter[i]];
+                    result = m_S7DwBlock.DirAllBlocks_dir2(continueSearch, blockTypList[i], blkCounter[i], ref blkInfoLanguage, ref blkInfoType, ref blkInfoNr, ref blkInfoBitmap, ref numberOfBlocks);
                     // Only the first dir2 call starts a new search; later types continue the same
                     // driver search.
                     continueSearch = true;
-                    if (num != 0)
+                    if (result != 0)
                     {
-                        m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() s7blk_dir2 failed with {0}", num));
-                        return num;
+                        m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() s7blk_dir2 failed with {0}", result));
+                        return result;
                     }
                     if (CreateOamBlockFromBlkInfo(blockDir, blkInfoLanguage, blkInfoType, blkInfoNr, blkInfoBitmap, out oamBlock) == 0)
                     {
-                        blockList[num2][num4] = oamBlock;
-                        num4++;
+                        blockList[filledRows][slotIndex] = oamBlock;
+                        slotIndex++;
                     }
                     // Keeps calling findnext until it returns nonzero, which marks the end of the
                     // current type. Entries the factory rejects are skipped, which leaves null
                     // slots at the end of the row.
-                    while (num3 == 0)
+                    while (findNextResult == 0)
                     {
-                        num3 = m_S7DwBlock.DirAllBlocks_findnext(ref blkInfoLanguage, ref blkInfoType, ref blkInfoNr, ref blkInfoBitmap, ref numberOfBlocks);
-                        if (num3 == 0 && CreateOamBlockFromBlkInfo(blockDir, blkInfoLanguage, blkInfoType, blkInfoNr, blkInfoBitmap, out oamBlock) == 0)
+                        findNextResult = m_S7DwBlock.DirAllBlocks_findnext(ref blkInfoLanguage, ref blkInfoType, ref blkInfoNr, ref blkInfoBitmap, ref numberOfBlocks);
+                        if (findNextResult == 0 && CreateOamBlockFromBlkInfo(blockDir, blkInfoLanguage, blkInfoType, blkInfoNr, blkInfoBitmap, out oamBlock) == 0)
                         {
-                            blockList[num2][num4] = oamBlock;
-                            num4++;
+                            blockList[filledRows][slotIndex] = oamBlock;
+                            slotIndex++;
                         }
                     }
-                    num2++;
+                    filledRows++;
                     // Resets the findnext status and the slot index before the next type row.
-                    num3 = 0;
-                    num4 = 0;
+                    findNextResult = 0;
+                    slotIndex = 0;
                     // A specific type can match at most once, so the loop stops after the first
                     // matching row.
                     if (blockType != S7BlockType.AllBlocks)
@@ -310,13 +309,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             // Code 276 means no row was filled; with a specific type, unused rows stay null rather
             // than being trimmed.
-            if (num2 == 0)
+            if (filledRows == 0)
             {
                 m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() blocks of type {0} not found on the target", blockType));
                 return 276;
             }
-            m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() finished with result {0}", num));
-            return num;
+            m_Trace.Trace(string.Format("<< S7Block::DirAllBlocks() finished with result {0}", result));
+            return result;
         }
 
         /// <summary>
@@ -379,13 +378,13 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                     uint magMessage = (uint)readFlags;
                     // Without a dynamic mode manager, zero values are sent for the mode, request
                     // and confirm ids.
-                    int num = ((dynamicMode == null) ? m_S7DwBlock.ReadOamBlock(window, 0, 0u, 0, blockNumber, blockType, oamBlockName, isOnline, ref blockBuffer, magMessage) : m_S7DwBlock.ReadOamBlock(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, blockNumber, blockType, oamBlockName, isOnline, ref blockBuffer, magMessage));
+                    int result = ((dynamicMode == null) ? m_S7DwBlock.ReadOamBlock(window, 0, 0u, 0, blockNumber, blockType, oamBlockName, isOnline, ref blockBuffer, magMessage) : m_S7DwBlock.ReadOamBlock(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, blockNumber, blockType, oamBlockName, isOnline, ref blockBuffer, magMessage));
                     // An invalid-parameter flag replaces any driver result with 20754.
                     if (m_S7DwBlock.Results.InvalidParameters)
                     {
                         return 20754;
                     }
-                    return num;
+                    return result;
             }
         }
 
@@ -413,7 +412,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         uint blockType = (uint)blockObj.Type;
                         byte[] blockBuffer = blockObj.LoadableBinary;
                         uint magMessage = (uint)writeFlags;
-                        int num = ((dynamicMode != null) ? m_S7DwBlock.WriteOamBlock(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, blockNumber, blockType, ref blockBuffer, magMessage) : m_S7DwBlock.WriteOamBlock(window, 0, 0u, 0, blockNumber, blockType, ref blockBuffer, magMessage));
+                        int result = ((dynamicMode != null) ? m_S7DwBlock.WriteOamBlock(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, blockNumber, blockType, ref blockBuffer, magMessage) : m_S7DwBlock.WriteOamBlock(window, 0, 0u, 0, blockNumber, blockType, ref blockBuffer, magMessage));
                         if (m_S7DwBlock.Results.InvalidParameters)
                         {
                             return 20754;
@@ -421,7 +420,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         // The driver may replace the buffer, so the block takes whatever buffer
                         // comes back; this is skipped on invalid parameters.
                         blockObj.LoadableBinary = blockBuffer;
-                        return num;
+                        return result;
                     }
             }
         }
@@ -446,10 +445,8 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 case OamBlockType.FB:
                 case OamBlockType.SFB:
                     {
-                        uint blockType2 = (uint)blockType;
-                        int blockNumber = blockNr;
                         uint magMessage = (uint)writeFlags;
-                        int num = ((dynamicMode != null) ? m_S7DwBlock.WriteBlock(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, blockType2, blockNumber, ref blockBuffer, magMessage) : m_S7DwBlock.WriteBlock(window, 0, 0u, 0, blockType2, blockNumber, ref blockBuffer, magMessage));
+                        int result = ((dynamicMode != null) ? m_S7DwBlock.WriteBlock(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, (uint)blockType, blockNr, ref blockBuffer, magMessage) : m_S7DwBlock.WriteBlock(window, 0, 0u, 0, (uint)blockType, blockNr, ref blockBuffer, magMessage));
                         // Checked before invalid parameters, so when both flags are set the caller
                         // gets 20502.
                         if (m_S7DwBlock.Results.InvalidBlockNumber)
@@ -460,7 +457,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         {
                             return 20754;
                         }
-                        return num;
+                        return result;
                     }
             }
         }
@@ -570,13 +567,11 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                         default:
                             return 20754;
                     }
-                    uint blockType2 = (uint)blockType;
-                    int blockNumber = blockNr;
                     if (dynamicMode == null)
                     {
-                        return m_S7DwBlock.DeleteBlock(S7MessageLoopManager.HWnd, 0, 0u, 0, blockType2, blockNumber, area);
+                        return m_S7DwBlock.DeleteBlock(S7MessageLoopManager.HWnd, 0, 0u, 0, (uint)blockType, blockNr, area);
                     }
-                    return m_S7DwBlock.DeleteBlock(S7MessageLoopManager.HWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, blockType2, blockNumber, area);
+                    return m_S7DwBlock.DeleteBlock(S7MessageLoopManager.HWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, (uint)blockType, blockNr, area);
             }
         }
 
@@ -662,12 +657,12 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 }
                 return 20503;
             }
-            int num = ((dynamicMode != null) ? m_S7DwBlock.DeleteBlockMulti(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, numOfCollectionMembers, blockNrList, blockTypeList, area) : m_S7DwBlock.DeleteBlockMulti(window, 0, 0u, 0, numOfCollectionMembers, blockNrList, blockTypeList, area));
+            int result = ((dynamicMode != null) ? m_S7DwBlock.DeleteBlockMulti(window, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, numOfCollectionMembers, blockNrList, blockTypeList, area) : m_S7DwBlock.DeleteBlockMulti(window, 0, 0u, 0, numOfCollectionMembers, blockNrList, blockTypeList, area));
             if (m_S7DwBlock.Results.InvalidParameters)
             {
                 return 20754;
             }
-            return num;
+            return result;
         }
 
         public int PiServiceLinkIn(IOamBlockCollection blockCollection)
@@ -712,9 +707,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 case OamBlockType.FC:
                 case OamBlockType.FB:
                     {
-                        uint blockType2 = (uint)blockType;
-                        int blockNumber = blockNr;
-                        return m_S7DwBlock.PiServiceLinkIn(blockType2, blockNumber);
+                        return m_S7DwBlock.PiServiceLinkIn((uint)blockType, blockNr);
                     }
                 default:
                     return 20503;
@@ -737,9 +730,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 case OamBlockType.FC:
                 case OamBlockType.FB:
                     {
-                        uint blockType2 = (uint)blockType;
-                        int blockNumber = blockNr;
-                        return m_S7DwBlock.PiServiceLinkIn(blockType2, blockNumber, piName);
+                        return m_S7DwBlock.PiServiceLinkIn((uint)blockType, blockNr, piName);
                     }
                 default:
                     return 20503;
