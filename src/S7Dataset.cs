@@ -391,7 +391,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             // The cast is not checked for null. A dataset that does not implement the internal
             // interface throws NullReferenceException.
-            IOamPnioDatasetInternal oamDptDataset = pnioDataset as IOamPnioDatasetInternal;
+            IOamPnioDatasetInternal oamPnioDataset = pnioDataset as IOamPnioDatasetInternal;
             // -1 marks that no count was reported. Only a changed value is copied into
             // ReadBytesInt.
             Int64 readBytes = -1;
@@ -399,17 +399,17 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             {
                 // The capacity passed in is the length of Record, while the bytes land in
                 // RecordInt. The two are assumed to be the same size.
-                Res = m_S7DWDataset.ReadPnioDataset(handle, 0, 0, 0, pnioDataset.Record.Length, oamDptDataset.RecordInt, oamDptDataset.Slot, oamDptDataset.SubSlot, oamDptDataset.Index, ref readBytes);
+                Res = m_S7DWDataset.ReadPnioDataset(handle, 0, 0, 0, pnioDataset.Record.Length, oamPnioDataset.RecordInt, oamPnioDataset.Slot, oamPnioDataset.SubSlot, oamPnioDataset.Index, ref readBytes);
             }
             else
             {
-                Res = m_S7DWDataset.ReadPnioDataset(handle, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, pnioDataset.Record.Length, oamDptDataset.RecordInt, oamDptDataset.Slot, oamDptDataset.SubSlot, oamDptDataset.Index, ref readBytes);
+                Res = m_S7DWDataset.ReadPnioDataset(handle, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, pnioDataset.Record.Length, oamPnioDataset.RecordInt, oamPnioDataset.Slot, oamPnioDataset.SubSlot, oamPnioDataset.Index, ref readBytes);
             }
             // The byte count is stored before the too-small check, so a partial count is still
             // kept when ResultBufferTooSmall is returned.
             if (readBytes != -1)
             {
-                oamDptDataset.ReadBytesInt = readBytes;
+                oamPnioDataset.ReadBytesInt = readBytes;
             }
             if (m_S7DWDataset.Results.ResultBufferTooSmall)
             {
@@ -532,19 +532,19 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
             }
             // The cast is not checked for null before Record is read. A foreign implementation
             // throws NullReferenceException.
-            IOamPnioDatasetInternal oamDptDataset = pnioDataset as IOamPnioDatasetInternal;
-            if (oamDptDataset.Record == null || oamDptDataset.Record.Length == 0)
+            IOamPnioDatasetInternal oamPnioDataset = pnioDataset as IOamPnioDatasetInternal;
+            if (oamPnioDataset.Record == null || oamPnioDataset.Record.Length == 0)
             {
                 return (int)ErrorCode.WrongParameter;
             }
-            byte[] requestBuffer = oamDptDataset.Record;
+            byte[] requestBuffer = oamPnioDataset.Record;
             if (dynamicMode == null)
             {
-                Res = m_S7DWDataset.WritePnioDataset(handle, 0, 0, 0, requestBuffer, oamDptDataset.Slot, oamDptDataset.SubSlot, oamDptDataset.Index);
+                Res = m_S7DWDataset.WritePnioDataset(handle, 0, 0, 0, requestBuffer, oamPnioDataset.Slot, oamPnioDataset.SubSlot, oamPnioDataset.Index);
             }
             else
             {
-                Res = m_S7DWDataset.WritePnioDataset(handle, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, requestBuffer, oamDptDataset.Slot, oamDptDataset.SubSlot, oamDptDataset.Index);
+                Res = m_S7DWDataset.WritePnioDataset(handle, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, requestBuffer, oamPnioDataset.Slot, oamPnioDataset.SubSlot, oamPnioDataset.Index);
             }
             return Res;
         }
