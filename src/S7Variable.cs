@@ -97,7 +97,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 			if ( dynamicMode == null) 
 			{
 				// A null dynamicMode sends a synchronous read, with all dynamic ids zero.
-				er = m_S7DWVariable.ReadVariable(dialogHwnd, (ushort)0, (uint)0, (ushort)0 , useSegmentation, 
+				er = m_S7DWVariable.ReadVariable(dialogHwnd, 0, 0, 0 , useSegmentation, 
 				requestBuffer, out resultBuffer, numberOfVariables);
 			} 
 			else 
@@ -131,7 +131,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
 
 			if ( dynamicMode == null) 
 			{
-				er = m_S7DWVariable.WriteVariable(dialogHwnd, (ushort)0, (uint)0, (ushort)0 , useSegmentation,
+				er = m_S7DWVariable.WriteVariable(dialogHwnd, 0, 0, 0 , useSegmentation,
 				requestBuffer, out resultBuffer, numberOfVariables);
 			} 
 			else 
