@@ -54,7 +54,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.GetLifeList(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ref resultBuffer, ref readBytes);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.GetLifeList(hWnd, (ushort)0, (uint)0, (ushort)0, ref resultBuffer, ref readBytes);
+                result = m_S7DWNetPb.GetLifeList(hWnd, 0, 0, 0, ref resultBuffer, ref readBytes);
 
             // The wrapper's return code is passed through unchanged; zero means success.
             return result;
@@ -75,7 +75,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.GetDirectPlc(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, ref resultBuffer);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.GetDirectPlc(hWnd, (ushort)0, (uint)0, (ushort)0, ref resultBuffer);
+                result = m_S7DWNetPb.GetDirectPlc(hWnd, 0, 0, 0, ref resultBuffer);
 
             return result;
         }
@@ -100,7 +100,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.SlaveDiagnose(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, dpSlaveAddress, resultBuffer, ref readBytes);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.SlaveDiagnose(hWnd, (ushort)0, (uint)0, (ushort)0, dpSlaveAddress, resultBuffer, ref readBytes);
+                result = m_S7DWNetPb.SlaveDiagnose(hWnd, 0, 0, 0, dpSlaveAddress, resultBuffer, ref readBytes);
 
             return result;
         }
@@ -128,7 +128,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.SetSlaveAddress(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, oldDpSlaveAddress, newDpSlaveAddress, noAddChange, identNumber, requestBuffer);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.SetSlaveAddress(hWnd, (ushort)0, (uint)0, (ushort)0, oldDpSlaveAddress, newDpSlaveAddress, noAddChange, identNumber, requestBuffer);
+                result = m_S7DWNetPb.SetSlaveAddress(hWnd, 0, 0, 0, oldDpSlaveAddress, newDpSlaveAddress, noAddChange, identNumber, requestBuffer);
 
             return result;
         }
@@ -154,7 +154,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.GetReport(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, resultBuffer, ref readBytes);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.GetReport(hWnd, (ushort)0, (uint)0, (ushort)0, resultBuffer, ref readBytes);
+                result = m_S7DWNetPb.GetReport(hWnd, 0, 0, 0, resultBuffer, ref readBytes);
 
             return result;
         }
@@ -179,7 +179,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.GetBaudrate(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, resultBuffer, ref readBytes);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.GetBaudrate(hWnd, (ushort)0, (uint)0, (ushort)0, resultBuffer, ref readBytes);
+                result = m_S7DWNetPb.GetBaudrate(hWnd, 0, 0, 0, resultBuffer, ref readBytes);
 
             return result;
         }
@@ -203,7 +203,7 @@ namespace Siemens.Automation.OnlineAccess.S7SDDnet
                 result = m_S7DWNetPb.GetBusParams(hWnd, dynamicMode.DynamicMode, dynamicMode.RequestId, dynamicMode.ConfirmId, resultBuffer, ref readBytes);
             else
                 // no dynamic mode is required for this parameter access because PG or OP port of PG are used
-                result = m_S7DWNetPb.GetBusParams(hWnd, (ushort)0, (uint)0, (ushort)0, resultBuffer, ref readBytes);
+                result = m_S7DWNetPb.GetBusParams(hWnd, 0, 0, 0, resultBuffer, ref readBytes);
 
             return result;
         }
